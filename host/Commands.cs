@@ -1,0 +1,142 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using StandIn;
+using TMPro;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The host's commands, one a line: wait, show, press, type, drag, back, pause, resume, quit.
+    /// </summary>
+    public static class Commands
+    {
+        /// <summary>Carries out one command line; returns false once the player has quit.</summary>
+        public static bool Execute(string line, TextWriter output)
+        {
+            string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            string rest = words.Length > 1 ? words[1] : "";
+            switch (words[0])
+            {
+                case "wait": Player.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
+                case "show": output.Write(Show()); break;
+                case "press": Press(rest); break;
+                case "type": Type(rest); break;
+                case "drag": Drag(rest); break;
+                case "back":
+                    Player.Key(KeyCode.Escape);
+                    Player.Step();
+                    break;
+                case "pause": Player.SendAll("OnApplicationPause", true); break;
+                case "resume": Player.SendAll("OnApplicationPause", false); break;
+                case "quit":
+                    Player.SendAll("OnApplicationQuit", null);
+                    return false;
+                default: output.WriteLine("unknown command: " + words[0]); break;
+            }
+            Player.Flush();
+            return !Application.quitting;
+        }
+
+        /// <summary>The active objects on screen with their texts, toggles, buttons and positions.</summary>
+        public static string Show()
+        {
+            var text = new StringBuilder("scene " + Player.ActiveScene + ", time " + Time.time.ToString("F2", CultureInfo.InvariantCulture) + "\n");
+            foreach (GameObject g in Player.SceneObjects().Where(g => g.activeInHierarchy))
+            {
+                int depth = 0;
+                for (Transform t = g.transform.parent; t != null; t = t.parent) depth++;
+                Vector3 p = g.transform.position;
+                text.Append(new string(' ', depth * 2)).Append(g.name).AppendFormat(CultureInfo.InvariantCulture, " ({0:F0}, {1:F0})", p.x, p.y);
+                foreach (Component c in g.GetComponents<Component>()) text.Append(Describe(c));
+                text.Append('\n');
+            }
+            return text.ToString();
+        }
+
+        static string Describe(Component c)
+        {
+            switch (c)
+            {
+                case TMP_Text t: return " \"" + t.text + "\"";
+                case CanvasGroup g: return " alpha=" + g.alpha.ToString("F2", CultureInfo.InvariantCulture);
+                default: return "";
+            }
+        }
+
+        static System.Type FindType(string name)
+        {
+            return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game" || a.GetName().Name == "Stubs")
+                .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name || t.FullName == name)
+                ?? throw new ArgumentException("no type " + name);
+        }
+
+        static Component Active(System.Type type)
+        {
+            return Player.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>())
+                .FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        /// <summary>What a button wired to Type.Method does: a static method, else the method on the active
+        /// component of that type, else on Type.Instance.</summary>
+        static void Press(string rest)
+        {
+            string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            int dot = parts[0].LastIndexOf('.');
+            System.Type type = FindType(parts[0].Substring(0, dot));
+            string name = parts[0].Substring(dot + 1);
+            string[] args = parts.Skip(1).ToArray();
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
+                .Where(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                .OrderBy(m => m.IsStatic ? 0 : 1).FirstOrDefault() ?? throw new ArgumentException("no method " + parts[0]);
+            object target = null;
+            if (!method.IsStatic)
+            {
+                target = Active(type) ?? type.GetProperty("Instance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null)
+                    ?? throw new InvalidOperationException("no active " + type.Name);
+            }
+            ParameterInfo[] ps = method.GetParameters();
+            object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            try { method.Invoke(target, values); }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+        }
+
+        static object Convert(string value, System.Type type)
+        {
+            if (type.IsEnum) return Enum.Parse(type, value);
+            return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The keyboard: sets the text of the input field held in that field of the active component.</summary>
+        static void Type(string rest)
+        {
+            string[] parts = rest.Split(' ', 2);
+            int dot = parts[0].LastIndexOf('.');
+            System.Type type = FindType(parts[0].Substring(0, dot));
+            Component owner = Active(type) ?? throw new InvalidOperationException("no active " + type.Name);
+            object field = type.GetField(parts[0].Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            field.GetType().GetProperty("text").SetValue(field, parts.Length > 1 ? parts[1] : "");
+        }
+
+        /// <summary>One finger down at the first point, moved through the others, lifted at the last, one frame a point.</summary>
+        static void Drag(string rest)
+        {
+            Vector2[] points = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(p =>
+            {
+                string[] xy = p.Split(',');
+                return new Vector2(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture));
+            }).ToArray();
+            for (int i = 0; i < points.Length; i++)
+            {
+                TouchPhase phase = i == 0 ? TouchPhase.Began : i == points.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+                Player.Touch(new Touch { fingerId = 0, position = points[i], phase = phase });
+                Player.Step();
+            }
+        }
+    }
+}

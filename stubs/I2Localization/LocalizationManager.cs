@@ -1,0 +1,7 @@
+// Stand-in for I2 Localization.
+namespace I2.Loc
+{
+    public static class LocalizationManager
+    {
+    }
+}

@@ -1,0 +1,46 @@
+// Stand-in for the Unity engine: the engine components and assets the game uses. No rendering and
+// no sound: art is a blank placeholder, and audio records what it would play.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha = 1;
+        public bool interactable = true, blocksRaycasts = true;
+    }
+
+    public class AudioClip : Object { }
+
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1;
+        public bool loop, mute;
+        public readonly List<AudioClip> played = new List<AudioClip>();
+        public bool isPlaying { get; private set; }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1) { played.Add(clip); }
+        public void Play() { played.Add(clip); isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) { return new Shader { name = name }; }
+    }
+
+    public class Texture : Object { }
+    public class RenderTexture : Texture { }
+
+    public class Material : Object
+    {
+        public Shader shader;
+        public Material(Shader shader) { this.shader = shader; }
+    }
+
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
+}
