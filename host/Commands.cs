@@ -2,11 +2,13 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
 using StandIn;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -25,7 +27,7 @@ namespace Host
             {
                 case "wait": Player.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
                 case "show": output.Write(Show()); break;
-                case "press": Press(rest); break;
+                case "press": Press(rest, output); break;
                 case "type": Type(rest); break;
                 case "drag": Drag(rest); break;
                 case "back":
@@ -64,6 +66,8 @@ namespace Host
             switch (c)
             {
                 case TMP_Text t: return " \"" + t.text + "\"";
+                case Button _: return " [button]";
+                case Image i: return i.enabled ? "" : " (image off)";
                 case CanvasGroup g: return " alpha=" + g.alpha.ToString("F2", CultureInfo.InvariantCulture);
                 default: return "";
             }
@@ -82,34 +86,56 @@ namespace Host
                 .FirstOrDefault(type.IsInstanceOfType);
         }
 
+        static TextWriter answers = Console.Out;
+
         /// <summary>What a button wired to Type.Method does: a static method, else the method on the active
-        /// component of that type, else on Type.Instance.</summary>
-        static void Press(string rest)
+        /// component of that type, else on Type.Instance. Arguments may be quoted; a list is comma-separated;
+        /// a callback that is not given prints what it is answered.</summary>
+        static void Press(string rest, TextWriter output)
         {
-            string[] parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = System.Text.RegularExpressions.Regex.Matches(rest, "\"([^\"]*)\"|(\\S+)")
+                .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
             int dot = parts[0].LastIndexOf('.');
             System.Type type = FindType(parts[0].Substring(0, dot));
             string name = parts[0].Substring(dot + 1);
             string[] args = parts.Skip(1).ToArray();
             MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
-                .Where(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
-                .OrderBy(m => m.IsStatic ? 0 : 1).FirstOrDefault() ?? throw new ArgumentException("no method " + parts[0]);
+                .Where(m => m.Name == name && m.GetParameters().Length >= args.Length)
+                .OrderBy(m => m.IsStatic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + parts[0]);
             object target = null;
             if (!method.IsStatic)
             {
                 target = Active(type) ?? type.GetProperty("Instance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null)
                     ?? throw new InvalidOperationException("no active " + type.Name);
             }
-            ParameterInfo[] ps = method.GetParameters();
-            object[] values = ps.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            answers = output;
+            object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
+                : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Reporter(p.ParameterType, parts[0])
+                : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
             try { method.Invoke(target, values); }
             catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
 
         static object Convert(string value, System.Type type)
         {
+            if (value == "null") return null;
             if (type.IsEnum) return Enum.Parse(type, value);
+            if (type == typeof(string[])) return value.Split(',');
             return System.Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>A callback of the given type that prints what it is called with.</summary>
+        static Delegate Reporter(System.Type delegateType, string caller)
+        {
+            ParameterExpression[] ps = delegateType.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            Expression body = Expression.Call(typeof(Commands).GetMethod(nameof(Report), BindingFlags.NonPublic | BindingFlags.Static),
+                Expression.Constant(caller), Expression.NewArrayInit(typeof(object), ps.Select(p => Expression.Convert(p, typeof(object)))));
+            return Expression.Lambda(delegateType, body, ps).Compile();
+        }
+
+        static void Report(string caller, object[] args)
+        {
+            answers.WriteLine(caller + " answered " + string.Join(", ", args));
         }
 
         /// <summary>The keyboard: sets the text of the input field held in that field of the active component.</summary>

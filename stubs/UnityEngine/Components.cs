@@ -11,6 +11,23 @@ namespace UnityEngine
     }
 
     public class AudioClip : Object { }
+    public class Sprite : Object { }
+
+    public static class AudioListener
+    {
+        public static float volume = 1;
+    }
+
+    /// <summary>Keeps the parameters and the state played; no animation runs.</summary>
+    public sealed class Animator : Behaviour
+    {
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        public float speed = 1;
+        public string state;
+        public void SetBool(string name, bool value) { bools[name] = value; }
+        public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
+        public void Play(string stateName) { state = stateName; }
+    }
 
     public sealed class AudioSource : Behaviour
     {

@@ -83,6 +83,7 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static string identifier { get { return "com.wordgame.standin"; } }
         public static string version { get { return "1.0"; } }
+        public static int targetFrameRate { get; set; } = -1;
         public static readonly List<string> openedUrls = new List<string>();
         public static bool quitting { get; internal set; }
 

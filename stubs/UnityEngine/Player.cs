@@ -22,6 +22,11 @@ namespace StandIn
         static string pendingScene;
         public static string ActiveScene { get; private set; }
 
+        /// <summary>Raised when a fresh player starts, so that stand-ins drop what a run kept in memory.</summary>
+        public static event Action Restarted;
+
+        public static GameObject Prefab(string name) { return new GameObject(name, true); }
+
         /// <summary>Starts a fresh player with its data folder; the scene builders stay registered.</summary>
         public static void Start(string dataFolder)
         {
@@ -37,9 +42,9 @@ namespace StandIn
             Resources.Clear();
             UnityEngine.Random.Seed(1);
             Time.time = Time.deltaTime = 0;
-            Time.frameCount = 0;
             Input.keysDown.Clear();
             Input.touch = null;
+            Restarted?.Invoke();
         }
 
         /// <summary>A key held down for the next frame.</summary>
@@ -240,8 +245,6 @@ namespace StandIn
             else o.destroyed = true;
         }
 
-        internal static GameObject Prefab(string name) { return new GameObject(name, true); }
-
         internal static Object Instantiate(Object original, Transform parent)
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
@@ -324,7 +327,7 @@ namespace StandIn
             return !type.IsAbstract ? type : type.Assembly.GetTypes().FirstOrDefault(t => type.IsAssignableFrom(t) && !t.IsAbstract);
         }
 
-        static readonly Type[] Art = { typeof(AudioClip), typeof(Texture), typeof(Shader) };
+        internal static readonly Type[] Art = { typeof(AudioClip), typeof(Sprite), typeof(Texture), typeof(Shader) };
 
         /// <summary>What Unity's deserializer gives a serialized field that the scene or prefab left empty.</summary>
         internal static void FillDefaults(object target)

@@ -45,6 +45,11 @@ namespace UnityEngine
                 string text = File.Exists(file + ".txt") ? File.ReadAllText(file + ".txt") : json;
                 if (text != null) result = new TextAsset(text) { name = Path.GetFileName(path) };
             }
+            else if (Player.Art.Any(a => a.IsAssignableFrom(type)))
+            {
+                result = (Object)Activator.CreateInstance(type, true);
+                result.name = Path.GetFileName(path);
+            }
             else if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 if (json != null)

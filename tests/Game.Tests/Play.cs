@@ -11,10 +11,18 @@ namespace Game.Tests
     /// <summary>Starts the game on a fresh data folder and runs host commands, as a player would.</summary>
     public static class Play
     {
-        public static string Boot()
+        public static string Boot(string data = null)
         {
-            string data = Path.Combine(Path.GetTempPath(), "wordgame-" + Guid.NewGuid().ToString("N"));
+            data = data ?? Path.Combine(Path.GetTempPath(), "wordgame-" + Guid.NewGuid().ToString("N"));
             Scenes.Boot(data);
+            return data;
+        }
+
+        /// <summary>Starts (or restarts on the same data folder) and waits past the launch scene.</summary>
+        public static string BootToMain(string data = null)
+        {
+            data = Boot(data);
+            Run("wait 3.1");
             return data;
         }
 
