@@ -23,6 +23,7 @@ namespace Host
             string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#")) return true;
             string rest = words.Length > 1 ? words[1] : "";
+            answers = output;
             switch (words[0])
             {
                 case "wait": Player.Run(float.Parse(rest, CultureInfo.InvariantCulture)); break;
@@ -90,7 +91,7 @@ namespace Host
 
         /// <summary>What a button wired to Type.Method does: a static method, else the method on the active
         /// component of that type, else on Type.Instance. Arguments may be quoted; a list is comma-separated;
-        /// a callback that is not given prints what it is answered.</summary>
+        /// a callback that is not given prints what it is answered, and a value returned is printed.</summary>
         static void Press(string rest, TextWriter output)
         {
             string[] parts = System.Text.RegularExpressions.Regex.Matches(rest, "\"([^\"]*)\"|(\\S+)")
@@ -108,12 +109,13 @@ namespace Host
                 target = Active(type) ?? type.GetProperty("Instance", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static)?.GetValue(null)
                     ?? throw new InvalidOperationException("no active " + type.Name);
             }
-            answers = output;
             object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType)
                 : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Reporter(p.ParameterType, parts[0])
                 : p.HasDefaultValue ? p.DefaultValue : null).ToArray();
-            try { method.Invoke(target, values); }
+            object result = null;
+            try { result = method.Invoke(target, values); }
             catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            if (method.ReturnType != typeof(void)) output.WriteLine(parts[0] + " returned " + result);
         }
 
         static object Convert(string value, System.Type type)

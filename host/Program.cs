@@ -4,7 +4,8 @@ using System.IO;
 namespace Host
 {
     /// <summary>
-    /// Starts the game: `--data DIR` (default data/) is the player's data folder. Reads the host's
+    /// Starts the game: `--data DIR` (default data/) is the player's data folder, `--server DIR`
+    /// the PlayFab server stand-in's folder (default: inside the data folder). Reads the host's
     /// commands from standard input, one a line, until quit or the end of the input.
     /// </summary>
     public static class Program
@@ -12,7 +13,11 @@ namespace Host
         public static int Main(string[] args)
         {
             string data = "data";
-            for (int i = 0; i < args.Length - 1; i++) if (args[i] == "--data") data = args[i + 1];
+            for (int i = 0; i < args.Length - 1; i++)
+            {
+                if (args[i] == "--data") data = args[i + 1];
+                if (args[i] == "--server") Scenes.ServerFolder = args[i + 1];
+            }
             Scenes.Boot(data);
             StandIn.Player.Step();
             Console.Write(Commands.Show());
@@ -25,7 +30,7 @@ namespace Host
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
+                    Console.WriteLine("error: " + e);
                 }
             }
             return 0;

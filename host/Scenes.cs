@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using CyveTix.Game.UI;
+using EldeTo;
+using EldeTo.Services;
 using GameRateLibrary;
 using StandIn;
 using TMPro;
@@ -16,6 +18,9 @@ namespace Host
     public static class Scenes
     {
         public const string First = "launch";
+
+        /// <summary>The PlayFab server stand-in's folder (--server DIR); empty: inside the data folder.</summary>
+        public static string ServerFolder = "";
 
         /// <summary>Starts the player on a data folder and loads the first scene.</summary>
         public static void Boot(string dataFolder)
@@ -37,9 +42,35 @@ namespace Host
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameRateBox", typeof(GameRateBox));
             UIElementList canvas = new GameObject("Canvas").AddComponent<UIElementList>();
-            canvas.elements = new List<UIModalDialog> { LanguageDialogPrefab(), RateBoxPrefab() };
+            canvas.elements = new List<UIModalDialog> { LanguageDialogPrefab(), RateBoxPrefab(), WheelDialogPrefab() };
+            var services = new GameObject("ServiceManager");
+            services.SetActive(false);
+            services.AddComponent<ServiceManager>();
+            services.AddComponent<LocalUserService>();
+            services.AddComponent<PlayFabService>().ServerFolder = ServerFolder;
+            services.AddComponent<LoginController>();
+            services.SetActive(true);
         }
 
+        /// <summary>The fortune wheel: eight prize points round the wheel with their coins, the arrow
+        /// at the top.</summary>
+        static WheelDialog WheelDialogPrefab()
+        {
+            var dialog = Player.Prefab("WheelDialog").AddComponent<WheelDialog>();
+            var wheel = Child<Wheel>(dialog, "Wheel");
+            wheel.coinsPrices = new[] { 25, 50, 75, 100, 150, 200, 300, 500 };
+            wheel.prizePoints = new Transform[wheel.coinsPrices.Length];
+            for (int i = 0; i < wheel.prizePoints.Length; i++)
+            {
+                wheel.prizePoints[i] = Child<RectTransform>(wheel, "Prize " + wheel.coinsPrices[i]);
+                wheel.prizePoints[i].localEulerAngles = new Vector3(0, 0, -45 * i);
+                wheel.prizePoints[i].localPosition = wheel.prizePoints[i].localRotation * new Vector3(0, 300, 0);
+            }
+            wheel.arrowAnimator = Child<Animator>(wheel, "Arrow");
+            wheel.arrowTransform = wheel.arrowAnimator.transform;
+            wheel.arrowTransform.localPosition = new Vector3(20, 320, 0);
+            return dialog;
+        }
         static T Child<T>(Component parent, string name) where T : Component
         {
             var child = new GameObject(name);

@@ -10,4 +10,10 @@ namespace TMPro
     }
 
     public sealed class TextMeshProUGUI : TMP_Text { }
+
+    /// <summary>The host's keyboard sets its text.</summary>
+    public sealed class TMP_InputField : Behaviour
+    {
+        public string text { get; set; } = "";
+    }
 }

@@ -32,13 +32,21 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1;
-        public bool loop, mute;
+        public float volume = 1, pitch = 1;
+        public bool loop;
         public readonly List<AudioClip> played = new List<AudioClip>();
         public bool isPlaying { get; private set; }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { played.Add(clip); }
         public void Play() { played.Add(clip); isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+
+    /// <summary>Records whether it plays; no particles.</summary>
+    public sealed class ParticleSystem : Component
+    {
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
     }
 

@@ -258,12 +258,13 @@ namespace StandIn
                 if (from is Behaviour b) ((Behaviour)pair.Value).enabled_ = b.enabled_;
             }
             foreach (GameObject g in map.Values.OfType<GameObject>()) g.prefab = false;
-            if (parent != null) copy.transform.SetParent(parent, false);
-            else
+            if (parent != null)
             {
-                roots.Add(copy);
-                if (copy.activeInHierarchy) SendEnable(copy);
+                copy.transform.parent_ = parent;
+                parent.children.Add(copy.transform);
             }
+            else roots.Add(copy);
+            if (copy.activeInHierarchy) SendEnable(copy);
             return map[original];
         }
 

@@ -13,6 +13,7 @@ namespace UnityEngine.UI
     public class Image : Behaviour
     {
         public Color color = Color.white;
+        public Sprite sprite;
     }
 
     public class Selectable : Behaviour

@@ -1,5 +1,8 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Host;
 using StandIn;
 using Xunit;
@@ -11,17 +14,51 @@ namespace Game.Tests
     /// <summary>Starts the game on a fresh data folder and runs host commands, as a player would.</summary>
     public static class Play
     {
-        public static string Boot(string data = null)
+        /// <summary>Starts the game as a new process would: the game's statics start anew.</summary>
+        public static string Boot(string data = null, string server = "")
         {
-            data = data ?? Path.Combine(Path.GetTempPath(), "wordgame-" + Guid.NewGuid().ToString("N"));
+            data = data ?? NewFolder();
+            ResetGameStatics();
+            Scenes.ServerFolder = server;
             Scenes.Boot(data);
             return data;
         }
 
-        /// <summary>Starts (or restarts on the same data folder) and waits past the launch scene.</summary>
-        public static string BootToMain(string data = null)
+        public static string NewFolder()
         {
-            data = Boot(data);
+            return Path.Combine(Path.GetTempPath(), "wordgame-" + Guid.NewGuid().ToString("N"));
+        }
+
+        static System.Collections.Generic.Dictionary<FieldInfo, object> initial;
+
+        /// <summary>Puts every static field of the game back to the value its type started with.</summary>
+        static void ResetGameStatics()
+        {
+            if (initial == null)
+            {
+                Assembly game = typeof(PlayerManager).Assembly;
+                var types = game.GetTypes().Where(t => !t.ContainsGenericParameters).ToList();
+                types.AddRange(types.Select(t => t.BaseType).Where(b => b != null && b.IsGenericType && b.Assembly == game).Distinct().ToList());
+                initial = new System.Collections.Generic.Dictionary<FieldInfo, object>();
+                foreach (Type type in types.Distinct())
+                {
+                    System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral) initial[f] = f.GetValue(null);
+                }
+            }
+            foreach (var field in initial)
+            {
+                if (field.Value is IEnumerable && !(field.Value is string))
+                    field.Value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(field.Value, null);
+                if (!field.Key.IsInitOnly) field.Key.SetValue(null, field.Value);
+            }
+        }
+
+        /// <summary>Starts (or restarts on the same data folder) and waits past the launch scene.</summary>
+        public static string BootToMain(string data = null, string server = "")
+        {
+            data = Boot(data, server);
             Run("wait 3.1");
             return data;
         }

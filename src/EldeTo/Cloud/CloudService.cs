@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using EldeTo.Social;
-using EldeTo.Social.Facebook;
-using EldeTo.Social.GameCenter;
 
 namespace EldeTo.Cloud
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using EldeTo;
-using EldeTo.Utility;
-using EldeTo.Requests;
 using EldeTo.Cloud;
 using EldeTo.Purchase;
 

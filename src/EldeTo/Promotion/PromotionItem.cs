@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using EldeTo.EasyAPI;
 
 namespace EldeTo.Promotion
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using TMPro;
-using EldeTo.Plugin.UI;
 using EldeTo.Economy;
 using EldeTo.Localization;
 

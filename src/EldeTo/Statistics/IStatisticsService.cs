@@ -1,0 +1,6 @@
+namespace EldeTo.Statistics
+{
+    public interface IStatisticsService : IBaseService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace EldeTo.UserData
+{
+    public interface IUserDataService : IBaseService
+    {
+    }
+}

@@ -1,0 +1,116 @@
+using System.IO;
+using EldeTo;
+using EldeTo.Cloud;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AccountTests
+    {
+        static PlayerManager Player { get { return PlayerManager.Instance; } }
+
+        static void Register(string name, string password)
+        {
+            Play.Run("press PlayerManager.LoginRemote", "type PFLoginPanel.username " + name, "type PFLoginPanel.password " + password,
+                "type PFLoginPanel.email " + name + "@example.org", "press PFLoginPanel.Register");
+        }
+
+        [Fact]
+        public void LocalPlayerKeepsCoinsAndLevelsAcrossRestarts()
+        {
+            string data = Play.BootToMain();
+            Play.Run("wait 1.1");
+            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
+            Assert.Equal(Player.Profile.UserId, Inventory.CurrentId);
+            Player.Coins += 40;
+            Player.SolvedLevels = 3;
+            Play.Run("pause");
+            Play.BootToMain(data);
+            Play.Run("wait 1.1");
+            Assert.Equal(40, Player.Coins);
+            Assert.Equal(3, Player.SolvedLevels);
+        }
+
+        [Fact]
+        public void RegisteringMakesTheAccountThePlayerAndLogoutReturnsToLocal()
+        {
+            string data = Play.BootToMain();
+            Play.Run("wait 1.1");
+            Register("alice", "secret1");
+            Assert.Equal("PlayFabService", Player.Profile.ServiceName);
+            Assert.False(CyveTix.Game.UI.UIModalDialog.IsOpen);
+            Assert.Contains("loginText (0, 0) \"Logout\"", Play.Run("press WordMainDialog.Show", "show"));
+            Assert.Contains("answered 1", Play.Run("press WordMainDialog.Login"));
+            Assert.False(UserProfile.HasLastUser);
+            Play.BootToMain(data);
+            Play.Run("wait 1.1");
+            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
+        }
+
+        [Fact]
+        public void ServerRefusesWrongPasswordAndTakenNameAndForgotReturnsToLogin()
+        {
+            string server = Play.NewFolder();
+            Play.BootToMain(null, server);
+            Register("bob", "secret1");
+            Play.BootToMain(null, server);
+            Register("bob", "other12");
+            Assert.Contains("title (0, 0) \"Signup Error\"", Play.Run("show"));
+            Play.Run("press MenuGILibrary.MessageBox.SelectButton 0", "type PFLoginPanel.password wrong99", "press PFLoginPanel.Login");
+            Assert.Contains("title (0, 0) \"Login Error\"", Play.Run("show"));
+            Play.Run("press MenuGILibrary.MessageBox.SelectButton 0", "press PFLoginPanel.ForgotPassword");
+            Assert.Contains("loginView", Play.Run("show"));
+            Assert.Null(Player.Profile);
+            Play.Run("back");
+            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
+        }
+
+        [Fact]
+        public void CoinsReachTheServerOnceAndAnotherDeviceGetsThem()
+        {
+            string server = Play.NewFolder();
+            Play.BootToMain(null, server);
+            Register("carol", "secret1");
+            Player.Coins += 70;
+            Play.Run("wait 15.1");
+            Play.Run("wait 15.1");
+            Assert.Contains("\"CO\":70", File.ReadAllText(Path.Combine(server, "accounts.json")));
+            Play.BootToMain(null, server);
+            Play.Run("press PlayerManager.LoginRemote", "type PFLoginPanel.username carol", "type PFLoginPanel.password secret1", "press PFLoginPanel.Login");
+            Assert.Equal(70, Player.Coins);
+            Assert.True(CloudService.IsLoggedIn);
+        }
+
+        [Fact]
+        public void CloudCallsWithoutLoginAnswerNotLoggedIn()
+        {
+            Play.BootToMain();
+            ServiceError error = null;
+            Assert.Null(Player.Profile);
+            CloudService.AddCurrency("CO", 5, result => { }, e => error = e);
+            Assert.Equal(ServiceErrorCode.NotLoggedIn, error.ErrorCode);
+        }
+
+        [Fact]
+        public void MainDialogPlayAnswersZero()
+        {
+            Play.BootToMain();
+            Assert.Contains("answered 0", Play.Run("press WordMainDialog.Show", "press WordMainDialog.PlayGame"));
+        }
+
+        [Fact]
+        public void FortuneWheelSettlesOnAPrizeAndPaysIt()
+        {
+            Play.BootToMain();
+            Play.Run("wait 1.1", "press WheelDialog.Show", "press Wheel.PlayButton", "wait 10");
+            Assert.Contains("buttonText (0, 0) \"COLLECT\"", Play.Run("show"));
+            Wheel wheel = Object.FindObjectOfType<Wheel>();
+            Assert.Equal(wheel.prizePoints[wheel.coinsIndex].position, wheel.arrowTransform.position);
+            string answered = Play.Run("press Wheel.PlayButton", "wait 1.9");
+            Assert.Equal(wheel.coinsPrices[wheel.coinsIndex], Player.Coins);
+            Assert.DoesNotContain("answered", answered);
+            Assert.Contains("WheelDialog.Show answered 0", Play.Run("wait 0.2"));
+        }
+    }
+}
