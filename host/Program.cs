@@ -5,7 +5,8 @@ namespace Host
 {
     /// <summary>
     /// Starts the game: `--data DIR` (default data/) is the player's data folder, `--server DIR`
-    /// the PlayFab server stand-in's folder (default: inside the data folder). Reads the host's
+    /// the PlayFab server stand-in's folder (default: inside the data folder). `editor METHOD FILE
+    /// [LANGUAGE]` runs the level tool WordEditor instead. Otherwise it reads the host's
     /// commands from standard input, one a line, until quit or the end of the input.
     /// </summary>
     public static class Program
@@ -17,6 +18,11 @@ namespace Host
             {
                 if (args[i] == "--data") data = args[i + 1];
                 if (args[i] == "--server") Scenes.ServerFolder = args[i + 1];
+            }
+            if (args.Length >= 3 && args[0] == "editor")
+            {
+                Editor.Run(args[1], args[2], args.Length > 3 && !args[3].StartsWith("--") ? args[3] : null, data);
+                return 0;
             }
             Scenes.Boot(data);
             StandIn.Player.Step();

@@ -8,6 +8,8 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using UnityEngine.UI.Extensions;
+using WordPiratesGame;
 
 namespace Host
 {
@@ -42,6 +44,9 @@ namespace Host
             new GameObject("EventSystem", typeof(EventSystem));
             new GameObject("GameRateBox", typeof(GameRateBox));
             UIElementList canvas = new GameObject("Canvas").AddComponent<UIElementList>();
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+            canvas.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+            BuildBoard(canvas);
             canvas.elements = new List<UIModalDialog> { LanguageDialogPrefab(), RateBoxPrefab(), WheelDialogPrefab() };
             var services = new GameObject("ServiceManager");
             services.SetActive(false);
@@ -71,6 +76,46 @@ namespace Host
             wheel.arrowTransform.localPosition = new Vector3(20, 320, 0);
             return dialog;
         }
+        /// <summary>The game board on the canvas: the words above, the letter wheel below with its drag
+        /// line, the word being spelled, the hint finger, the info panel and the game manager.</summary>
+        static void BuildBoard(Component canvas)
+        {
+            Transform board = Child<RectTransform>(canvas, "Board");
+            board.localPosition = new Vector3(0, 600, 0);
+            WordWheel wheel = Child<WordWheel>(canvas, "WordWheel");
+            wheel.transform.localPosition = new Vector3(0, -500, 0);
+            wheel.letterPrefab = Player.Prefab("BigLetter").AddComponent<BigLetter>();
+            wheel.letterPrefab.size = 0.3f;
+            wheel.letterPrefab.upSpeed = wheel.letterPrefab.downSpeed = 5;
+            var line = new GameObject("TouchLine");
+            line.SetActive(false);
+            line.transform.SetParent(canvas.transform, false);
+            line.AddComponent<UILineRenderer>();
+            CircleList circles = Child<CircleList>(canvas, "Circles");
+            circles.circles = new GameObject[8];
+            for (int i = 0; i < circles.circles.Length; i++)
+            {
+                Image circle = Child<Image>(circles, "Circle " + i);
+                circle.raycastTarget = false;
+                circles.circles[i] = circle.gameObject;
+            }
+            circles.ClearPoints();
+            line.AddComponent<TouchLine>().circleList = circles;
+            line.SetActive(true);
+            Child<UILineRenderer>(canvas, "TouchLineCopy").gameObject.AddComponent<TouchLineCopy>();
+            Child<TextMeshProUGUI>(canvas, "WordWriter").gameObject.AddComponent<WordWriter>();
+            Child<HelpLine>(canvas, "HelpLine");
+            var game = Child<WordSnackGameManager>(canvas, "WordSnackGameManager");
+            game.wheel = wheel;
+            game.board = board;
+            game.wordPrefab = Player.Prefab("SnackWord").AddComponent<SnackWord>();
+            game.wordPrefab.letterPrefab = Player.Prefab("SnackLetter").AddComponent<SnackLetter>();
+            game.seaStarPrefab = Player.Prefab("SeaStar").AddComponent<CoinReward>();
+            Child<RectTransform>(game.seaStarPrefab, "CoinSparkle");
+            game.infoPanel = Child<WordInfoPanel>(canvas, "WordInfoPanel");
+            game.infoPanel.animate = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        }
+
         static T Child<T>(Component parent, string name) where T : Component
         {
             var child = new GameObject(name);

@@ -48,9 +48,8 @@ public class HelpLine : MonoBehaviour
             {
                 this.t = 0;
                 this.segment++;
-                // Once the last segment ends, segment equals Count - 1, this check fails and
-                // Update stops moving the marker, so the path is not looped back.
-                if (points.Count <= this.segment)
+                // Once the last segment ends, the path starts again from the first point.
+                if (this.segment + 1 >= points.Count)
                 {
                     this.segment = 0;
                 }

@@ -107,8 +107,8 @@ public class WordEditor : MonoBehaviour
     }
 
     /// <summary>
-    /// Quadratic in the list size. A word that appears k times is added to dups once per later
-    /// copy, so k-1 Remove calls leave exactly one copy, the last one after the first removed.
+    /// Quadratic in the list size. Each copy of a word that appears k times adds it to dups once,
+    /// for the next copy after it, so k-1 Remove calls leave exactly one copy.
     /// </summary>
     public void RemoveDuplicates(List<string> words)
     {
@@ -123,6 +123,7 @@ public class WordEditor : MonoBehaviour
                 if (string.Equals(a, b))
                 {
                     dups.Add(a);
+                    break;
                 }
             }
         }
@@ -257,6 +258,7 @@ public class WordEditor : MonoBehaviour
                 writer.WriteLine("{ \"levels\" : [");
                 // howMany is the number of attempts, not of saved levels; attempts with too few
                 // words are skipped.
+                List<List<WordItem>> levels = new List<List<WordItem>>();
                 for (int i = 0; i < howMany; i++)
                 {
                     // jokaisessa levelissa pitaa olla vahintaan n sanaa
@@ -264,10 +266,13 @@ public class WordEditor : MonoBehaviour
                     CreateLevel(items, MinMainWordLenght, MaxMainWordLenght);
                     if (items.Count >= LevelsNeedAtLeastWords)
                     {
-                        // The trailing comma depends on the attempt index, so a skipped last
-                        // attempt leaves a comma before the closing bracket.
-                        SaveLevel(writer, items, i + 1 < howMany);
+                        levels.Add(new List<WordItem>(items));
                     }
+                }
+                // Every level written but the last is followed by a comma.
+                for (int i = 0; i < levels.Count; i++)
+                {
+                    SaveLevel(writer, levels[i], i + 1 < levels.Count);
                 }
                 writer.WriteLine("] }");
             }

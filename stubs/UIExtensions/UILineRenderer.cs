@@ -4,5 +4,8 @@ namespace UnityEngine.UI.Extensions
     public sealed class UILineRenderer : Behaviour
     {
         public Vector2[] Points = new Vector2[0];
+        public void SetAllDirty() { }
     }
+
+    public sealed class UIParticleSystem : Behaviour { }
 }

@@ -42,12 +42,48 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
     }
 
+    [System.Serializable]
+    public struct Keyframe
+    {
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
+    }
+
+    /// <summary>A curve through its keys, straight between them; a curve with no keys gives 0.</summary>
+    [System.Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys;
+        public AnimationCurve() : this(new Keyframe[0]) { }
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                if (time <= keys[i].time)
+                    return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+            }
+            return keys[keys.Length - 1].value;
+        }
+    }
+
     /// <summary>Records whether it plays; no particles.</summary>
     public sealed class ParticleSystem : Component
     {
+        public struct ShapeModule
+        {
+            public float radius;
+            public Vector3 rotation, position;
+        }
+
+        public ShapeModule shape;
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
         public void Stop() { isPlaying = false; }
+        public void Clear() { }
     }
 
     public class Shader : Object

@@ -124,6 +124,10 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180, Rad2Deg = 180 / PI;
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Clamp01(float v) { return v < 0 ? 0 : v > 1 ? 1 : v; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
@@ -141,7 +145,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random random = new System.Random(1);
-        internal static void Seed(int seed) { random = new System.Random(seed); }
+        public static void InitState(int seed) { random = new System.Random(seed); }
         public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
         public static float value { get { return (float)random.NextDouble(); } }

@@ -40,7 +40,7 @@ namespace StandIn
             Application.openedUrls.Clear();
             PlayerPrefs.Reload();
             Resources.Clear();
-            UnityEngine.Random.Seed(1);
+            UnityEngine.Random.InitState(1);
             Time.time = Time.deltaTime = 0;
             Input.keysDown.Clear();
             Input.touch = null;

@@ -14,6 +14,7 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public Sprite sprite;
+        public bool raycastTarget = true;
     }
 
     public class Selectable : Behaviour

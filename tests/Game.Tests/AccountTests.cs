@@ -33,15 +33,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RegisteringMakesTheAccountThePlayerAndLogoutReturnsToLocal()
+        public void RegisteringFromTheMainDialogMakesTheAccountThePlayerAndLogoutReturnsToLocal()
         {
             string data = Play.BootToMain();
-            Play.Run("wait 1.1");
-            Register("alice", "secret1");
+            Play.Run("wait 1.1", "press WordMainDialog.Login", "type PFLoginPanel.username alice", "type PFLoginPanel.password secret1",
+                "type PFLoginPanel.email alice@example.org", "press PFLoginPanel.Register", "wait 0.1");
             Assert.Equal("PlayFabService", Player.Profile.ServiceName);
-            Assert.False(CyveTix.Game.UI.UIModalDialog.IsOpen);
-            Assert.Contains("loginText (0, 0) \"Logout\"", Play.Run("press WordMainDialog.Show", "show"));
-            Assert.Contains("answered 1", Play.Run("press WordMainDialog.Login"));
+            string shown = Play.Run("show");
+            Assert.DoesNotContain("PFLoginPanel(Clone)", shown);
+            Assert.Contains("loginText (540, 960) \"Logout\"", shown);
+            Play.Run("press WordMainDialog.Login");
             Assert.False(UserProfile.HasLastUser);
             Play.BootToMain(data);
             Play.Run("wait 1.1");
@@ -56,9 +57,9 @@ namespace Game.Tests
             Register("bob", "secret1");
             Play.BootToMain(null, server);
             Register("bob", "other12");
-            Assert.Contains("title (0, 0) \"Signup Error\"", Play.Run("show"));
+            Assert.Contains("title (540, 960) \"Signup Error\"", Play.Run("show"));
             Play.Run("press MenuGILibrary.MessageBox.SelectButton 0", "type PFLoginPanel.password wrong99", "press PFLoginPanel.Login");
-            Assert.Contains("title (0, 0) \"Login Error\"", Play.Run("show"));
+            Assert.Contains("title (540, 960) \"Login Error\"", Play.Run("show"));
             Play.Run("press MenuGILibrary.MessageBox.SelectButton 0", "press PFLoginPanel.ForgotPassword");
             Assert.Contains("loginView", Play.Run("show"));
             Assert.Null(Player.Profile);
@@ -93,10 +94,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void MainDialogPlayAnswersZero()
+        public void MainDialogPlaysOrOpensTheLoginAndShowsAgainWhenItCloses()
         {
             Play.BootToMain();
-            Assert.Contains("answered 0", Play.Run("press WordMainDialog.Show", "press WordMainDialog.PlayGame"));
+            Assert.Contains("loginText (540, 960) \"Log in\"", Play.Run("show"));
+            Assert.Contains("PFLoginPanel(Clone)", Play.Run("press WordMainDialog.Login", "show"));
+            Assert.Contains("WordMainDialog(Clone)", Play.Run("back", "wait 0.1", "show"));
+            Play.Run("press WordMainDialog.PlayGame", "wait 0.5");
+            Assert.DoesNotContain("WordMainDialog(Clone)", Play.Run("show"));
+            Assert.True(Object.FindObjectOfType<WordPiratesGame.WordWheel>().Count > 0);
         }
 
         [Fact]
@@ -104,7 +110,7 @@ namespace Game.Tests
         {
             Play.BootToMain();
             Play.Run("wait 1.1", "press WheelDialog.Show", "press Wheel.PlayButton", "wait 10");
-            Assert.Contains("buttonText (0, 0) \"COLLECT\"", Play.Run("show"));
+            Assert.Contains("buttonText (540, 960) \"COLLECT\"", Play.Run("show"));
             Wheel wheel = Object.FindObjectOfType<Wheel>();
             Assert.Equal(wheel.prizePoints[wheel.coinsIndex].position, wheel.arrowTransform.position);
             string answered = Play.Run("press Wheel.PlayButton", "wait 1.9");

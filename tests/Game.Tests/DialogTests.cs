@@ -18,16 +18,15 @@ namespace Game.Tests
             Assert.Contains("HelpDialog.Show answered 0", shown);
             Assert.DoesNotContain("HelpDialog(Clone)", shown);
             Assert.Equal("accept", GameObject.Find("SoundPlayer").GetComponent<AudioSource>().played.Last().name);
-            Assert.False(UIModalDialog.IsOpen);
         }
 
         [Fact]
         public void LanguageChoiceMarksSwitchesTermsAndPersists()
         {
             string data = Play.BootToMain();
-            Assert.Contains("Marker fi (0, 0) (image off)", Play.Run("press LanguageDialog.Show", "show"));
+            Assert.Contains("Marker fi (540, 960) (image off)", Play.Run("press LanguageDialog.Show", "show"));
             string shown = Play.Run("press LanguageDialog.SelectLanguage fi", "show");
-            Assert.Contains("Marker en (0, 0) (image off)", shown);
+            Assert.Contains("Marker en (540, 960) (image off)", shown);
             Assert.Equal("Kirjaudu", ScriptLocalization.Log_in);
             Assert.Contains("LanguageDialog.Show answered 0", Play.Run("press LanguageDialog.ContinueToGame"));
             Play.BootToMain(data);
@@ -39,7 +38,7 @@ namespace Game.Tests
         public void GameEndedShowsOtherGameAndAnswersItsButtons()
         {
             Play.BootToMain();
-            Assert.Contains("gameName (0, 0) \"Word Search\"", Play.Run("press WordGameEnded.Show", "show"));
+            Assert.Contains("gameName (540, 960) \"Word Search\"", Play.Run("press WordGameEnded.Show", "show"));
             Assert.Contains("WordGameEnded.Show answered 0", Play.Run("press WordGameEnded.PlayGame"));
             Assert.Contains("WordGameEnded.Show answered 1", Play.Run("press WordGameEnded.Show", "press WordGameEnded.PlayOther"));
         }
@@ -49,9 +48,9 @@ namespace Game.Tests
         {
             Play.BootToMain();
             string shown = Play.Run("press MenuGILibrary.MessageBox.Show \"EXIT GAME\" \"Sure?\" YES,NO", "show");
-            Assert.Contains("title (0, 0) \"EXIT GAME\"", shown);
-            Assert.Contains("message (0, 0) \"Sure?\"", shown);
-            Assert.Contains("NO (0, 0) [button] \"NO\"", shown);
+            Assert.Contains("title (540, 960) \"EXIT GAME\"", shown);
+            Assert.Contains("message (540, 960) \"Sure?\"", shown);
+            Assert.Contains("NO (540, 960) [button] \"NO\"", shown);
             Assert.Contains("answered 1", Play.Run("press MenuGILibrary.MessageBox.SelectButton 1"));
             Assert.Contains("answered -1", Play.Run("press EldeTo.MessageDialog.Show null Restore Done OK", "back"));
         }

@@ -18,11 +18,14 @@ namespace Game.Tests
         public static string Boot(string data = null, string server = "")
         {
             data = data ?? NewFolder();
+            LastData = data;
             ResetGameStatics();
             Scenes.ServerFolder = server;
             Scenes.Boot(data);
             return data;
         }
+
+        public static string LastData { get; private set; }
 
         public static string NewFolder()
         {

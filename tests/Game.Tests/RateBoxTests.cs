@@ -15,15 +15,17 @@ namespace Game.Tests
         {
             string data = Play.BootToMain();
             for (int i = 0; i < 4; i++) Play.BootToMain(data);
+            Play.Run("press WordMainDialog.PlayGame", "pause");
             Assert.Equal(5, PlayerPrefs.GetInt("GameRateBoxSessions"));
             Assert.False(UIModalDialog.IsOpen);
             PlayerPrefs.SetString("GameRateBoxDate", DaysFromNow(-10));
             Play.BootToMain(data);
-            Assert.Contains("RATE NOW (0, 0) [button]", Play.Run("show"));
+            Assert.Contains("RATE NOW (540, 960) [button]", Play.Run("show"));
             Play.Run("press GameRateBoxDialog.SendResponse 0");
             Assert.Equal("market://details?id=com.wordgame.standin", Application.openedUrls.Last());
             Assert.Equal(DaysFromNow(365), PlayerPrefs.GetString("GameRateBoxDate"));
             Play.BootToMain(data);
+            Play.Run("press WordMainDialog.PlayGame", "pause");
             Assert.False(UIModalDialog.IsOpen);
         }
 
@@ -33,14 +35,14 @@ namespace Game.Tests
             string data = Play.BootToMain();
             PlayerPrefs.SetInt("GameRateBoxSessions", 9);
             PlayerPrefs.SetString("GameRateBoxDate", DaysFromNow(-10));
-            Play.Run("press HelpDialog.Show", "pause");
+            Play.Run("press WordMainDialog.PlayGame", "press HelpDialog.Show", "pause");
             Assert.DoesNotContain("GameRateBoxDialog", Play.Run("show"));
             Play.Run("press HelpDialog.Close", "pause");
             Play.Run("back");
             Assert.Equal(DaysFromNow(25), PlayerPrefs.GetString("GameRateBoxDate"));
             PlayerPrefs.SetString("GameRateBoxDate", DaysFromNow(-10));
             Play.BootToMain(data);
-            Play.Run("press GameRateBoxDialog.SendResponse 2");
+            Play.Run("press WordMainDialog.PlayGame", "pause", "press GameRateBoxDialog.SendResponse 2");
             Assert.Equal(DaysFromNow(365), PlayerPrefs.GetString("GameRateBoxDate"));
             Assert.Empty(Application.openedUrls);
         }

@@ -48,5 +48,10 @@ namespace CyveTix.Game.Utility
 		{
 			return Settings.endGameName;
 		}
+
+		public static void ShowEndGame()
+		{
+			Application.OpenURL( Settings.endGameUrl );
+		}
 	}
 }

@@ -11,5 +11,6 @@ namespace CyveTix.Game.Utility
 		public string moreGamesUrl;
 		public string fanPageUrl;
 		public string endGameName;
+		public string endGameUrl;
 	}
 }
