@@ -68,6 +68,7 @@ namespace Host
             {
                 case TMP_Text t: return " \"" + t.text + "\"";
                 case Button _: return " [button]";
+                case Toggle t: return " [toggle " + (t.isOn ? "on" : "off") + (t.interactable ? "" : ", locked") + "]";
                 case Image i: return i.enabled ? "" : " (image off)";
                 case CanvasGroup g: return " alpha=" + g.alpha.ToString("F2", CultureInfo.InvariantCulture);
                 default: return "";
@@ -140,7 +141,8 @@ namespace Host
             answers.WriteLine(caller + " answered " + string.Join(", ", args));
         }
 
-        /// <summary>The keyboard: sets the text of the input field held in that field of the active component.</summary>
+        /// <summary>The keyboard: sets the text of the input field held in that field of the active component;
+        /// for a toggle, "on" or "off" is the finger flipping it.</summary>
         static void Type(string rest)
         {
             string[] parts = rest.Split(' ', 2);
@@ -148,7 +150,8 @@ namespace Host
             System.Type type = FindType(parts[0].Substring(0, dot));
             Component owner = Active(type) ?? throw new InvalidOperationException("no active " + type.Name);
             object field = type.GetField(parts[0].Substring(dot + 1), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-            field.GetType().GetProperty("text").SetValue(field, parts.Length > 1 ? parts[1] : "");
+            if (field is Toggle toggle) toggle.isOn = parts[1] == "on";
+            else field.GetType().GetProperty("text").SetValue(field, parts.Length > 1 ? parts[1] : "");
         }
 
         /// <summary>One finger down at the first point, moved through the others, lifted at the last, one frame a point.</summary>

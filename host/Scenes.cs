@@ -10,6 +10,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using WordPiratesGame;
+using AdMediator;
 
 namespace Host
 {
@@ -42,12 +43,17 @@ namespace Host
         static void BuildMain()
         {
             new GameObject("EventSystem", typeof(EventSystem));
+            new GameObject("GameSettings", typeof(GameSettings));
+            new GameObject("GameAdListener", typeof(GameAdListener));
+            var ads = new GameObject("AdMediators", typeof(MediatorSelector));
+            ads.AddComponent<GoogleAdMediator>().priority = 0;
+            ads.AddComponent<HouseAdMediator>().priority = 1;
             new GameObject("GameRateBox", typeof(GameRateBox));
             UIElementList canvas = new GameObject("Canvas").AddComponent<UIElementList>();
             ((RectTransform)canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
             canvas.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
             BuildBoard(canvas);
-            canvas.elements = new List<UIModalDialog> { LanguageDialogPrefab(), RateBoxPrefab(), WheelDialogPrefab() };
+            canvas.elements = new List<UIModalDialog> { LanguageDialogPrefab(), RateBoxPrefab(), WheelDialogPrefab(), ShopPrefab() };
             var services = new GameObject("ServiceManager");
             services.SetActive(false);
             services.AddComponent<ServiceManager>();
@@ -55,6 +61,17 @@ namespace Host
             services.AddComponent<PlayFabService>().ServerFolder = ServerFolder;
             services.AddComponent<LoginController>();
             services.SetActive(true);
+        }
+
+        /// <summary>The shop: a row for the ad remover and each bag of coins.</summary>
+        static WordPurchaseDialog ShopPrefab()
+        {
+            var dialog = Player.Prefab("WordPurchaseDialog").AddComponent<WordPurchaseDialog>();
+            foreach (string item in new[] { "adremover", "Coins1", "Coins2", "Coins3", "Coins4", "Coins5" })
+            {
+                Child<WordPuchaseItem>(dialog, item).ItemId = item;
+            }
+            return dialog;
         }
 
         /// <summary>The fortune wheel: eight prize points round the wheel with their coins, the arrow

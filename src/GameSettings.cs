@@ -63,8 +63,10 @@ public class GameSettings : MonoBehaviour
 
     void SetupLanguage()
     {
+        // The language the player chose stays; the default is the second configured language,
+        // which throws when fewer than two languages exist.
+        if (PlayerPrefs.HasKey("I2 Language")) return;
         List<string> languages = I2.Loc.LocalizationManager.GetAllLanguages();
-        // Takes the second configured language; throws when fewer than two languages exist.
         string lang = languages[1];
         I2.Loc.LocalizationManager.SetLanguageAndCode(lang, I2.Loc.LocalizationManager.GetLanguageCode(lang));
     }

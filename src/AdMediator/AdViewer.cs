@@ -70,5 +70,23 @@ namespace AdMediator
                 }
             }
         }
+
+        void ShowAd()
+        {
+            foreach (AdState state in States)
+            {
+                if (state.job == Job.Show)
+                    Mediator.Show(state.ContentName);
+            }
+        }
+
+        void HideAd()
+        {
+            foreach (AdState state in States)
+            {
+                if (state.job == Job.Hide)
+                    Mediator.Hide(state.ContentName);
+            }
+        }
     }
 }

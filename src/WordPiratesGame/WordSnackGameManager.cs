@@ -3,6 +3,7 @@ namespace WordPiratesGame
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
+    using CyveTix.Game.UI;
     using CyveTix.Game.Utility;
     using EldeTo.Economy;
     using EldeTo.Login;
@@ -40,6 +41,17 @@ namespace WordPiratesGame
         private void Start()
         {
             ShowMainDialog();
+        }
+
+        /// <summary>
+        /// The back key on the board asks whether to leave the game.
+        /// </summary>
+        private void Update()
+        {
+            if (Input.GetKeyDown(KeyCode.Escape) && !UIModalDialog.IsOpen)
+            {
+                GameSettings.ShowGameExit();
+            }
         }
 
         private void ShowMainDialog()
@@ -163,6 +175,7 @@ namespace WordPiratesGame
                 }
             }
             seaStars.Clear();
+            GameSettings.ShowInterstitial();
 
             if (level == levels.Length - 1)
             {

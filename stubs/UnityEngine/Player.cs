@@ -44,6 +44,7 @@ namespace StandIn
             Time.time = Time.deltaTime = 0;
             Input.keysDown.Clear();
             Input.touch = null;
+            AudioListener.volume = 1;
             Restarted?.Invoke();
         }
 

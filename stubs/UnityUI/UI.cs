@@ -23,6 +23,11 @@ namespace UnityEngine.UI
         public Animator animator { get { return GetComponent<Animator>(); } }
     }
 
+    public class Toggle : Selectable
+    {
+        public bool isOn;
+    }
+
     public class Button : Selectable
     {
         public class ButtonClickedEvent : UnityEvent { }

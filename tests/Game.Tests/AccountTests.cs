@@ -41,7 +41,7 @@ namespace Game.Tests
             Assert.Equal("PlayFabService", Player.Profile.ServiceName);
             string shown = Play.Run("show");
             Assert.DoesNotContain("PFLoginPanel(Clone)", shown);
-            Assert.Contains("loginText (540, 960) \"Logout\"", shown);
+            Assert.Contains("loginText (540, 960) \"" + I2.Loc.ScriptLocalization.Logout + "\"", shown);
             Play.Run("press WordMainDialog.Login");
             Assert.False(UserProfile.HasLastUser);
             Play.BootToMain(data);
@@ -97,7 +97,7 @@ namespace Game.Tests
         public void MainDialogPlaysOrOpensTheLoginAndShowsAgainWhenItCloses()
         {
             Play.BootToMain();
-            Assert.Contains("loginText (540, 960) \"Log in\"", Play.Run("show"));
+            Assert.Contains("loginText (540, 960) \"" + I2.Loc.ScriptLocalization.Log_in + "\"", Play.Run("show"));
             Assert.Contains("PFLoginPanel(Clone)", Play.Run("press WordMainDialog.Login", "show"));
             Assert.Contains("WordMainDialog(Clone)", Play.Run("back", "wait 0.1", "show"));
             Play.Run("press WordMainDialog.PlayGame", "wait 0.5");
@@ -110,7 +110,7 @@ namespace Game.Tests
         {
             Play.BootToMain();
             Play.Run("wait 1.1", "press WheelDialog.Show", "press Wheel.PlayButton", "wait 10");
-            Assert.Contains("buttonText (540, 960) \"COLLECT\"", Play.Run("show"));
+            Assert.Contains("buttonText (540, 960) \"" + I2.Loc.ScriptLocalization.collect + "\"", Play.Run("show"));
             Wheel wheel = Object.FindObjectOfType<Wheel>();
             Assert.Equal(wheel.prizePoints[wheel.coinsIndex].position, wheel.arrowTransform.position);
             string answered = Play.Run("press Wheel.PlayButton", "wait 1.9");

@@ -24,14 +24,15 @@ namespace Game.Tests
         public void LanguageChoiceMarksSwitchesTermsAndPersists()
         {
             string data = Play.BootToMain();
-            Assert.Contains("Marker fi (540, 960) (image off)", Play.Run("press LanguageDialog.Show", "show"));
-            string shown = Play.Run("press LanguageDialog.SelectLanguage fi", "show");
-            Assert.Contains("Marker en (540, 960) (image off)", shown);
-            Assert.Equal("Kirjaudu", ScriptLocalization.Log_in);
+            Assert.Equal("fi", LocalizationManager.CurrentLanguageCode);
+            Assert.Contains("Marker en (540, 960) (image off)", Play.Run("press LanguageDialog.Show", "show"));
+            string shown = Play.Run("press LanguageDialog.SelectLanguage en", "show");
+            Assert.Contains("Marker fi (540, 960) (image off)", shown);
+            Assert.Equal("Log in", ScriptLocalization.Log_in);
             Assert.Contains("LanguageDialog.Show answered 0", Play.Run("press LanguageDialog.ContinueToGame"));
             Play.BootToMain(data);
-            Assert.Equal("fi", LocalizationManager.CurrentLanguageCode);
-            Assert.Equal("PYÖRITÄ", ScriptLocalization.spin);
+            Assert.Equal("en", LocalizationManager.CurrentLanguageCode);
+            Assert.Equal("SPIN", ScriptLocalization.spin);
         }
 
         [Fact]

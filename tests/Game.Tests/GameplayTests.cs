@@ -9,22 +9,23 @@ namespace Game.Tests
 {
     public class GameplayTests
     {
-        static string[][] Levels()
+        /// <summary>The levels of the current language, as the game reads them.</summary>
+        public static string[][] Levels()
         {
-            var file = new JSON(File.ReadAllText(Path.Combine(Resources.Folder, "Word_Levels_f_English.json")));
+            var file = new JSON(File.ReadAllText(Path.Combine(Resources.Folder, "Word_Levels_f_" + I2.Loc.LocalizationManager.CurrentLanguage + ".json")));
             return file.ToArray<JSON>("levels").Select(l => l.ToArray<string>("words")).ToArray();
         }
 
-        static WordWheel Wheel { get { return Object.FindObjectOfType<WordWheel>(); } }
+        public static WordWheel Wheel { get { return Object.FindObjectOfType<WordWheel>(); } }
 
         /// <summary>Drags through the wheel's letters of the word and lifts the finger on the last one.</summary>
-        static string Trace(string word)
+        public static string Trace(string word)
         {
             Vector2[] points = Wheel.GetWordLetterPositions(word);
             return Play.Run("drag " + string.Join(" ", points.Concat(points.Skip(points.Length - 1)).Select(p => $"{p.x:F0},{p.y:F0}")), "show");
         }
 
-        static void StartPlaying(int solvedLevels = 0)
+        public static void StartPlaying(int solvedLevels = 0)
         {
             Play.BootToMain();
             Play.Run("wait 1.1");

@@ -1,3 +1,5 @@
+using System;
+using EldeTo.Economy;
 using UnityEngine;
 using UnityEngine.Analytics;
 
@@ -27,6 +29,14 @@ namespace CyveTix.Game.Utility
 		public static void ShowMoreGames()
 		{
 			Application.OpenURL( Settings.moreGamesUrl );
+		}
+
+		/// <summary>
+		/// Restores the store's purchases; answers whether it did, and the store's error text.
+		/// </summary>
+		public static void RestoreProducts( Action<bool, string> callback )
+		{
+			EconomyService.RestoreItems( result => callback( true, null ), error => callback( false, error.ErrorMessage ) );
 		}
 
 		public static bool HasFanPage()

@@ -1,0 +1,27 @@
+// Stand-in for Unity Remote Settings: the values come from the settings file the game ships
+// (Resources/RemoteSettings.json, one field a key); no server is asked, so Updated never fires.
+using System;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public static class RemoteSettings
+    {
+        public delegate void UpdatedEventHandler();
+
+        public static event UpdatedEventHandler Updated;
+
+        static JsonElement Values
+        {
+            get
+            {
+                TextAsset file = Resources.Load<TextAsset>("RemoteSettings");
+                return JsonDocument.Parse(file == null ? "{}" : file.text).RootElement;
+            }
+        }
+
+        public static bool HasKey(string key) { return Values.TryGetProperty(key, out _); }
+        public static bool GetBool(string key) { return Values.TryGetProperty(key, out JsonElement v) && v.ValueKind == JsonValueKind.True; }
+        public static string GetString(string key) { return Values.TryGetProperty(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : ""; }
+    }
+}
