@@ -77,8 +77,7 @@ namespace Host
 
         static System.Type FindType(string name)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name == "Game" || a.GetName().Name == "Stubs")
-                .SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name || t.FullName == name)
+            return typeof(GameSettings).Assembly.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name)
                 ?? throw new ArgumentException("no type " + name);
         }
 

@@ -59,6 +59,7 @@ namespace Host
             services.AddComponent<ServiceManager>();
             services.AddComponent<LocalUserService>();
             services.AddComponent<PlayFabService>().ServerFolder = ServerFolder;
+            services.AddComponent<UnityIAPService>();
             services.AddComponent<LoginController>();
             services.SetActive(true);
         }

@@ -3,13 +3,14 @@ using UnityEngine;
 using EldeTo;
 
 /// <summary>
-/// Beside ServiceManager: once nobody is logged in, logs the player in through PlayerManager,
-/// the last user or else a local player.
+/// Beside ServiceManager: starts the cloud save once the services are up, and once nobody is
+/// logged in, logs the player in through PlayerManager, the last user or else a local player.
 /// </summary>
 public class LoginController : MonoBehaviour, ILoginController
 {
 	public void Initialize()
 	{
+		GameSettings.InitCloudSave();
 	}
 
 	public bool IsLoginTime()

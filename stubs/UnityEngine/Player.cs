@@ -110,8 +110,10 @@ namespace StandIn
             pendingScene = null;
             if (!scenes.TryGetValue(name, out Action build)) throw new ArgumentException("Scene '" + name + "' is not in the build");
             foreach (GameObject g in roots.Where(g => !g.keepOnLoad).ToList()) DestroyNow(g);
+            string previous = ActiveScene;
             ActiveScene = name;
             build();
+            UnityEngine.SceneManagement.SceneManager.Changed(previous, name);
         }
 
         public static IEnumerable<GameObject> SceneObjects()

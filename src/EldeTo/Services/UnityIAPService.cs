@@ -587,7 +587,7 @@ namespace EldeTo.Services
                             Dictionary<string, string> data = new Dictionary<string, string>();
                             data.Add("Store", store);
                             data.Add("ItemId", itemId);                            
-                            data.Add("TransactionID", transactionId);
+                            data.Add("TransactionId", transactionId);
                             data.Add("Receipt", purchasedProduct.receipt);
                             data.Add("Payload", payload);                            
                             data.Add("CurrencyCode", purchasedProduct.metadata.isoCurrencyCode);
