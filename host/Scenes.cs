@@ -57,7 +57,12 @@ namespace Host
             var services = new GameObject("ServiceManager");
             services.SetActive(false);
             services.AddComponent<ServiceManager>();
-            services.AddComponent<LocalUserService>();
+            services.AddComponent<LocalUserService>().PromotionUrl = "file://" + System.IO.Path.Combine(Resources.Folder, "Promotions.json");
+            services.AddComponent<SocialGameService>();
+            services.AddComponent<LocalGamerService>();
+            services.AddComponent<LocalAutoService>();
+            services.AddComponent<TwitterService>();
+            services.AddComponent<FacebookService>();
             services.AddComponent<PlayFabService>().ServerFolder = ServerFolder;
             services.AddComponent<UnityIAPService>();
             services.AddComponent<LoginController>();

@@ -11,7 +11,6 @@ namespace UnityEngine
     }
 
     public class AudioClip : Object { }
-    public class Sprite : Object { }
 
     public static class AudioListener
     {

@@ -63,6 +63,11 @@ namespace UnityEngine
         public static void Save() { }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value); }
+        public static float GetFloat(string key, float defaultValue = 0)
+        {
+            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
+        }
         public static int GetInt(string key, int defaultValue = 0)
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;

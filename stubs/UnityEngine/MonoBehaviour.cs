@@ -21,7 +21,15 @@ namespace UnityEngine
             return c;
         }
 
-        public Coroutine StartCoroutine(string method) { return StartCoroutine((IEnumerator)Player.Call(this, method, null)); }
+        /// <summary>Starts the coroutine method of that name; one that is not a coroutine taking that
+        /// argument is logged as Unity does, and nothing starts.</summary>
+        public Coroutine StartCoroutine(string method, object value = null)
+        {
+            object routine = Player.CallIfFound(this, method, value == null ? new object[0] : new[] { value });
+            if (routine is IEnumerator e) return StartCoroutine(e);
+            Debug.LogError("Coroutine '" + method + "' couldn't be started!");
+            return null;
+        }
 
         public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.Runs(routine)).ToList()) c.Stop(); }

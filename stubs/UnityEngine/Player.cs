@@ -140,6 +140,12 @@ namespace StandIn
             return Invoke(target, m, args);
         }
 
+        internal static object CallIfFound(object target, string method, object[] args)
+        {
+            MethodInfo m = Find(target.GetType(), method, args.Length);
+            return m != null && typeof(IEnumerator).IsAssignableFrom(m.ReturnType) ? Invoke(target, m, args) : null;
+        }
+
         static MethodInfo Find(Type type, string method, int argc)
         {
             string key = type.FullName + "." + method + "/" + argc;
