@@ -75,10 +75,11 @@ namespace Host
             }
         }
 
+        /// <summary>A type of the game, else of the stand-ins (the screens of plug-ins, such as a survey).</summary>
         static System.Type FindType(string name)
         {
-            return typeof(GameSettings).Assembly.GetTypes().FirstOrDefault(t => t.Name == name || t.FullName == name)
-                ?? throw new ArgumentException("no type " + name);
+            return new[] { typeof(GameSettings).Assembly, typeof(Player).Assembly }.SelectMany(a => a.GetTypes())
+                .FirstOrDefault(t => t.Name == name || t.FullName == name) ?? throw new ArgumentException("no type " + name);
         }
 
         static Component Active(System.Type type)
@@ -89,8 +90,8 @@ namespace Host
 
         static TextWriter answers = Console.Out;
 
-        /// <summary>What a button wired to Type.Method does: a static method, else the method on the active
-        /// component of that type, else on Type.Instance. Arguments may be quoted; a list is comma-separated;
+        /// <summary>What a button wired to Type.Method does: a static method of the game, else the method on
+        /// the active component of that type, else on Type.Instance. Arguments may be quoted; a list is comma-separated;
         /// a callback that is not given prints what it is answered, and a value returned is printed.</summary>
         static void Press(string rest, TextWriter output)
         {
@@ -101,7 +102,7 @@ namespace Host
             string name = parts[0].Substring(dot + 1);
             string[] args = parts.Skip(1).ToArray();
             MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
-                .Where(m => m.Name == name && m.GetParameters().Length >= args.Length)
+                .Where(m => m.Name == name && m.GetParameters().Length >= args.Length && (!m.IsStatic || type.Assembly == typeof(GameSettings).Assembly))
                 .OrderBy(m => m.IsStatic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + parts[0]);
             object target = null;
             if (!method.IsStatic)

@@ -38,9 +38,17 @@ namespace WordPiratesGame
             Instance = this;
         }
 
+        /// <summary>
+        /// The main dialog opens, and over it once a day the fortune wheel.
+        /// </summary>
         private void Start()
         {
             ShowMainDialog();
+            if (GameSettings.HasDailyFortune())
+            {
+                GameSettings.ShowDailyFortune();
+                WheelDialog.Show(null);
+            }
         }
 
         /// <summary>

@@ -85,6 +85,9 @@ namespace UnityEngine
         public void Clear() { }
     }
 
+    /// <summary>Renders nothing: OnRenderImage is never sent.</summary>
+    public sealed class Camera : Behaviour { }
+
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }

@@ -1,5 +1,6 @@
 // Stand-in for Unity Remote Settings: the values come from the settings file the game ships
-// (Resources/RemoteSettings.json, one field a key); no server is asked, so Updated never fires.
+// (Resources/RemoteSettings.json, one field a key), or from RemoteSettings.json in the data folder
+// where a test puts the server's answer; no server is asked, so Updated never fires.
 using System;
 using System.Text.Json;
 
@@ -15,8 +16,10 @@ namespace UnityEngine
         {
             get
             {
+                string served = System.IO.Path.Combine(Application.persistentDataPath, "RemoteSettings.json");
                 TextAsset file = Resources.Load<TextAsset>("RemoteSettings");
-                return JsonDocument.Parse(file == null ? "{}" : file.text).RootElement;
+                string json = System.IO.File.Exists(served) ? System.IO.File.ReadAllText(served) : file == null ? "{}" : file.text;
+                return JsonDocument.Parse(json).RootElement;
             }
         }
 

@@ -16,6 +16,9 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
+        public void ReadPixels(Rect source, int destX, int destY) { }
+        public void Apply() { }
+
         /// <summary>Takes the size of a PNG; false when the bytes are not one.</summary>
         public bool LoadImage(byte[] data)
         {
@@ -62,6 +65,15 @@ namespace UnityEngine
                 for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
             }
             WriteInt(s, (int)~crc);
+        }
+    }
+
+    /// <summary>The screen's picture: blank, of the screen's size.</summary>
+    public static class ScreenCapture
+    {
+        public static void CaptureScreenshot(string filename)
+        {
+            File.WriteAllBytes(Path.Combine(Application.persistentDataPath, filename), new Texture2D(Screen.width, Screen.height).EncodeToPNG());
         }
     }
 

@@ -12,7 +12,7 @@ namespace Game.Tests
 
         static void SolveLevel()
         {
-            foreach (string word in GameplayTests.Levels()[PlayerManager.Instance.SolvedLevels]) GameplayTests.Trace(word);
+            foreach (string word in Play.Levels()[PlayerManager.Instance.SolvedLevels]) Play.Trace(word);
             Play.Run("wait 1.6");
         }
 
@@ -32,7 +32,7 @@ namespace Game.Tests
         [Fact]
         public void InterstitialAfterASolvedLevelMutesTheGameUntilClosedAndLoadsAgain()
         {
-            GameplayTests.StartPlaying();
+            Play.StartPlaying();
             SolveLevel();
             Assert.True(Shown("AdMob interstitial"));
             Assert.Equal(0, MusicManager.GetVolume());
