@@ -7,7 +7,6 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true;
     }
 
     public class AudioClip : Object { }
@@ -34,11 +33,10 @@ namespace UnityEngine
         public float volume = 1, pitch = 1;
         public bool loop;
         public readonly List<AudioClip> played = new List<AudioClip>();
-        public bool isPlaying { get; private set; }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1) { played.Add(clip); }
-        public void Play() { played.Add(clip); isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { played.Add(clip); }
+        public void Stop() { }
     }
 
     [System.Serializable]

@@ -12,7 +12,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
         public static float realtimeSinceStartup { get { return time; } }
         public static int frameCount { get; internal set; }
@@ -21,9 +20,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Write("", message); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogException(Exception e) { Write("Exception: ", e); }
 
         static void Write(string kind, object message)
         {
@@ -128,11 +125,8 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
         public static Touch[] touches { get { return touch.HasValue ? new[] { touch.Value } : new Touch[0]; } }
-        public static int touchCount { get { return touches.Length; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static Vector3 mousePosition { get { return touch.HasValue ? touch.Value.position : Vector2.zero; } }
         public static bool GetMouseButton(int button) { return button == 0 && touch.HasValue && touch.Value.phase != TouchPhase.Ended; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && touch.HasValue && touch.Value.phase == TouchPhase.Began; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && touch.HasValue && touch.Value.phase == TouchPhase.Ended; }
     }
 

@@ -279,7 +279,7 @@ namespace StandIn
 
         static GameObject Clone(GameObject source, Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(source.name, true) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name, true);
             copy.activeSelf_ = source.activeSelf_;
             map[source] = copy;
             Transform from = source.transform, to = copy.transform;

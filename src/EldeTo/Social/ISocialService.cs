@@ -3,14 +3,8 @@ using System.Collections.Generic;
 
 namespace EldeTo.Social
 {
-    public interface ISocialService : IBaseService
+    public interface ISocialService : IBaseService, ILoginService
     {
-        bool IsLoggedIn { get; }
-        bool Authenticating { get; }
-        IUserProfile Profile { get; }
-        bool IsUserLoggedIn(IUserProfile profile);
-        void Login(Action<LoginResult> resultCallback, Action<ServiceError> errorCallback);
-        void Logout();
         void Rename(string name, Action<string> resultCallback, Action<ServiceError> errorCallback);
         void Invite(Dictionary<string, string> data, Action resultCallback, Action<ServiceError> errorCallback);
         void Share(Dictionary<string, string> data, Action resultCallback, Action<ServiceError> errorCallback);
