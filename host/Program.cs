@@ -36,7 +36,7 @@ namespace Host
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("error: " + e);
+                    Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
                 }
             }
             return 0;
