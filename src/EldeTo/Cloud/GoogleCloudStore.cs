@@ -17,11 +17,6 @@ namespace EldeTo.Cloud
         private bool synchronizing;
         private List<CloudKeyValue> values;
 
-        public string CloudServiceName
-        {
-            get { return "Google Play Games"; }
-        }
-
         public bool IsBusy
         {
             get { return !isInitialized; }

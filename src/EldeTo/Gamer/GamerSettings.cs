@@ -46,22 +46,30 @@ namespace EldeTo.Gamer
         public string Id;
     }
 
+    /// <summary>
+    /// A leaderboard or achievement: its id in the game and its ids on the gamer services.
+    /// </summary>
     [Serializable]
-    public class GamerLeaderboard
+    public class GamerEntry
     {
         public string Id;
-        public bool Clamp;
-        public float MinValue;
-        public float MaxValue;
-        public int Decimals;
-        public ScoreSubmit Submit;
-        public ScoreSortOrder SortOrder;
         public List<GamerServiceData> Services = new List<GamerServiceData>();
 
         public GamerServiceData GetServiceData(GamerServiceType service)
         {
             return Services.Find(s => s.Service == service);
         }
+    }
+
+    [Serializable]
+    public class GamerLeaderboard : GamerEntry
+    {
+        public bool Clamp;
+        public float MinValue;
+        public float MaxValue;
+        public int Decimals;
+        public ScoreSubmit Submit;
+        public ScoreSortOrder SortOrder;
 
         /// <summary>
         /// The best score sent; kept under Id, in the leaderboard's fixed-point form, for the
@@ -74,19 +82,12 @@ namespace EldeTo.Gamer
     }
 
     [Serializable]
-    public class GamerAchievement
+    public class GamerAchievement : GamerEntry
     {
-        public string Id;
         public float MinValue;
         public float MaxValue;
         public AchievementSubmit Submit;
         public AchievementSubmissionType SubmissionType;
-        public List<GamerServiceData> Services = new List<GamerServiceData>();
-
-        public GamerServiceData GetServiceData(GamerServiceType service)
-        {
-            return Services.Find(s => s.Service == service);
-        }
 
         /// <summary>
         /// The last value and percentage the service confirmed, kept across runs.
