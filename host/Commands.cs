@@ -90,9 +90,10 @@ namespace Host
 
         static TextWriter answers = Console.Out;
 
-        /// <summary>What a button wired to Type.Method does: a static method of the game, else the method on
+        /// <summary>What a button wired to the public Type.Method does: a static method of the game, else the method on
         /// the active component of that type, else on Type.Instance. Arguments may be quoted; a list is comma-separated;
-        /// a callback that is not given prints what it is answered, and a value returned is printed.</summary>
+        /// a callback that is not given prints what it is answered, and a value returned is printed.
+        /// Type.field N taps button N of the buttons in that field of the active component.</summary>
         static void Press(string rest, TextWriter output)
         {
             string[] parts = System.Text.RegularExpressions.Regex.Matches(rest, "\"([^\"]*)\"|(\\S+)")
@@ -101,9 +102,15 @@ namespace Host
             System.Type type = FindType(parts[0].Substring(0, dot));
             string name = parts[0].Substring(dot + 1);
             string[] args = parts.Skip(1).ToArray();
-            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance)
+            MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance)
                 .Where(m => m.Name == name && m.GetParameters().Length >= args.Length && (!m.IsStatic || type.Assembly == typeof(GameSettings).Assembly))
-                .OrderBy(m => m.IsStatic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault() ?? throw new ArgumentException("no method " + parts[0]);
+                .OrderBy(m => m.IsStatic ? 0 : 1).ThenBy(m => m.GetParameters().Length).FirstOrDefault();
+            if (method == null && type.GetField(name)?.GetValue(Active(type)) is Button[] buttons)
+            {
+                buttons[int.Parse(args[0])].onClick.Invoke();
+                return;
+            }
+            if (method == null) throw new ArgumentException("no method " + parts[0]);
             object target = null;
             if (!method.IsStatic)
             {

@@ -97,7 +97,7 @@ namespace Host
         }
 
         /// <summary>The fortune wheel: eight prize points round the wheel with their coins, the arrow
-        /// at the top.</summary>
+        /// at the top with its animation.</summary>
         static WheelDialog WheelDialogPrefab()
         {
             var dialog = Player.Prefab("WheelDialog").AddComponent<WheelDialog>();
@@ -111,6 +111,12 @@ namespace Host
                 wheel.prizePoints[i].localPosition = wheel.prizePoints[i].localRotation * new Vector3(0, 300, 0);
             }
             wheel.arrowAnimator = Child<Animator>(wheel, "Arrow");
+            // Its "Arrow" animation: round the wheel's centre over the prize points, half a turn a second at speed 1.
+            wheel.arrowAnimator.clips.Add(new AnimationClip { name = "Arrow", sample = (arrow, time) =>
+            {
+                arrow.localEulerAngles = new Vector3(0, 0, -180 * time);
+                arrow.localPosition = arrow.localRotation * new Vector3(0, 320, 0);
+            } });
             wheel.arrowTransform = wheel.arrowAnimator.transform;
             wheel.arrowTransform.localPosition = new Vector3(20, 320, 0);
             return dialog;

@@ -17,7 +17,6 @@ namespace AdMediator
         private const float RetryTime = 30;
 
         private static IAdMediator[] mediators = new IAdMediator[0];
-        private static readonly Listener listener = new Listener();
 
         public static event Action<string, string, MediatorReward> OnAdRewarded;
 
@@ -43,7 +42,7 @@ namespace AdMediator
             foreach (IAdMediator mediator in mediators)
             {
                 mediator.Init();
-                mediator.AddListener(listener);
+                mediator.AddListener(new Listener(mediator));
             }
             foreach (IAdMediatorListener gameListener in Listeners())
             {
@@ -161,11 +160,18 @@ namespace AdMediator
         }
 
         /// <summary>
-        /// Hears every mediator: loads again after a close, or a while after a failure, when the
+        /// Hears one mediator: loads again after a close, or a while after a failure, when the
         /// content asks for it, and hands each event on to the scene's listeners.
         /// </summary>
         private class Listener : IAdMediatorListener
         {
+            private readonly IAdMediator mediator;
+
+            public Listener(IAdMediator mediator)
+            {
+                this.mediator = mediator;
+            }
+
             public void OnInitialized()
             {
             }
@@ -208,8 +214,15 @@ namespace AdMediator
                 foreach (IAdMediatorListener l in Listeners()) l.OnAdEnded(adId, viewId);
             }
 
+            /// <summary>
+            /// A banner that failed to load is dropped, so that it no longer counts as loaded and
+            /// Show picks the next mediator's banner.
+            /// </summary>
             public void OnAdFailed(string adId, string error)
             {
+                AdContent content = Settings.GetContent(adId);
+                if (content != null && content.Type == AdType.Banner)
+                    mediator.Destroy(adId);
                 foreach (IAdMediatorListener l in Listeners()) l.OnAdFailed(adId, error);
                 Reload(adId, true);
             }

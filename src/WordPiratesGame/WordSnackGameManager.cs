@@ -6,6 +6,7 @@ namespace WordPiratesGame
     using CyveTix.Game.UI;
     using CyveTix.Game.Utility;
     using EldeTo.Economy;
+    using EldeTo.Gamer;
     using EldeTo.Login;
     using I2.Loc;
     using UnityEngine;
@@ -32,6 +33,7 @@ namespace WordPiratesGame
         private readonly List<string> found = new List<string>();
         private readonly List<CoinReward> seaStars = new List<CoinReward>();
         private SnackWord lastFound;
+        private bool playing;
 
         private void Awake()
         {
@@ -39,10 +41,11 @@ namespace WordPiratesGame
         }
 
         /// <summary>
-        /// The main dialog opens, and over it once a day the fortune wheel.
+        /// The banner shows, the main dialog opens, and over it once a day the fortune wheel.
         /// </summary>
         private void Start()
         {
+            GameSettings.ShowBanner();
             ShowMainDialog();
             if (GameSettings.HasDailyFortune())
             {
@@ -67,10 +70,42 @@ namespace WordPiratesGame
             WordMainDialog.Show(response =>
             {
                 if (response == 0)
-                    PlayLevel();
-                else
+                    StartCoroutine(PlayWhenLoggedIn());
+                else if (response == 1)
                     StartCoroutine(Login());
+                else
+                {
+                    // Back asks whether to leave, over the main dialog.
+                    ShowMainDialog();
+                    GameSettings.ShowGameExit();
+                }
             });
+        }
+
+        /// <summary>
+        /// The saved level starts once the player is logged in with its progress loaded.
+        /// </summary>
+        private IEnumerator PlayWhenLoggedIn()
+        {
+            while (!PlayerManager.Instance.IsLoggedIn)
+            {
+                yield return null;
+            }
+            PlayLevel();
+        }
+
+        /// <summary>
+        /// The gamer service counts play time only while a level is played in the foreground.
+        /// </summary>
+        private void OnApplicationPause(bool pause)
+        {
+            if (playing)
+            {
+                if (pause)
+                    GamerService.StopGame();
+                else
+                    GamerService.PlayGame();
+            }
         }
 
         /// <summary>
@@ -110,6 +145,8 @@ namespace WordPiratesGame
             int longest = levelWords.Max(w => w.Length);
             wheel.Clear();
             wheel.Create(levelWords.First(w => w.Length == longest));
+            playing = true;
+            GamerService.PlayGame();
         }
 
         public void CheckWord(string word)
@@ -122,7 +159,7 @@ namespace WordPiratesGame
             }
             if (found.Contains(word))
             {
-                infoPanel.Show("Already found");
+                infoPanel.Show(ScriptLocalization.Already_found);
                 return;
             }
 
@@ -141,6 +178,9 @@ namespace WordPiratesGame
             {
                 PlayerManager.Instance.SolvedLevels++;
                 EconomyService.Save();
+                GamerService.ReportScore("levels", PlayerManager.Instance.SolvedLevels);
+                playing = false;
+                GamerService.StopGame();
                 wheel.Hide();
                 StartCoroutine(EndLevel());
             }

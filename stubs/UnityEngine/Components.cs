@@ -16,15 +16,30 @@ namespace UnityEngine
         public static float volume = 1;
     }
 
-    /// <summary>Keeps the parameters and the state played; no animation runs.</summary>
+    /// <summary>An animation of the scene's: poses the animated object at a time of its state, in seconds.</summary>
+    public class AnimationClip : Object
+    {
+        public System.Action<Transform, float> sample;
+    }
+
+    /// <summary>Keeps the parameters and the state played. While enabled, each frame advances the
+    /// playing state by speed × frame time and poses the object through the scene's clip of that name.</summary>
     public sealed class Animator : Behaviour
     {
         readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public float speed = 1;
         public string state;
+        public List<AnimationClip> clips = new List<AnimationClip>();
+        float time;
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
-        public void Play(string stateName) { state = stateName; }
+        public void Play(string stateName) { if (state != stateName) time = 0; state = stateName; }
+
+        internal void Advance()
+        {
+            time += speed * Time.deltaTime;
+            clips.Find(c => c.name == state)?.sample(transform, time);
+        }
     }
 
     public sealed class AudioSource : Behaviour

@@ -40,7 +40,7 @@ namespace StandIn
             Application.openedUrls.Clear();
             PlayerPrefs.Reload();
             Resources.Clear();
-            UnityEngine.Random.InitState(1);
+            UnityEngine.Random.InitState(Environment.TickCount);
             Time.time = Time.deltaTime = 0;
             Input.keysDown.Clear();
             Input.touch = null;
@@ -74,6 +74,7 @@ namespace StandIn
                 if (b.isActiveAndEnabled && !b.started) { b.started = true; Message(b, "Start"); }
             }
             foreach (MonoBehaviour b in all) if (b.isActiveAndEnabled) Message(b, "Update");
+            foreach (Animator a in SceneObjects().SelectMany(g => g.components.OfType<Animator>()).ToList()) if (a.isActiveAndEnabled) a.Advance();
             foreach (MonoBehaviour b in all)
             {
                 foreach (Invocation i in b.invocations.Where(i => i.due <= Time.time + 1e-4f).ToList())

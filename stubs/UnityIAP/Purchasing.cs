@@ -1,11 +1,10 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing) over a Google Play billing stand-in. It
 // initialises with the products the game configures, with the metadata of the store's listing
 // (Resources/GooglePlayListing.json); every purchase answers unpaid (PaymentDeclined) unless a
-// test's own call sets UnityPurchasing.Answer; what the account owns is kept in the data folder,
-// and restore finds nothing paid beyond that.
+// test's own call sets UnityPurchasing.Answer; what the account owns comes only from a paid purchase
+// of this process, kept in memory for the device's data folder, and restore finds nothing beyond that.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine.Purchasing.Extension;
@@ -177,7 +176,7 @@ namespace UnityEngine.Purchasing
 
             readonly IStoreListener listener;
             public ProductCollection products { get; } = new ProductCollection();
-            static string OwnedFile { get { return Path.Combine(Application.persistentDataPath, "GooglePlayPurchases.json"); } }
+            static readonly Dictionary<string, List<string>> accounts = new Dictionary<string, List<string>>();
 
             public Store(IStoreListener listener, ConfigurationBuilder builder)
             {
@@ -198,9 +197,12 @@ namespace UnityEngine.Purchasing
                 }).ToArray();
             }
 
+            /// <summary>What the account of the device (its data folder) owns.</summary>
             static List<string> Owned()
             {
-                return File.Exists(OwnedFile) ? JsonSerializer.Deserialize<List<string>>(File.ReadAllText(OwnedFile)) : new List<string>();
+                if (!accounts.TryGetValue(Application.persistentDataPath, out List<string> owned))
+                    accounts[Application.persistentDataPath] = owned = new List<string>();
+                return owned;
             }
 
             static string Receipt(ProductDefinition d)
@@ -231,11 +233,7 @@ namespace UnityEngine.Purchasing
                 product.transactionID = TransactionId(product.definition);
                 product.receipt = JsonSerializer.Serialize(new Dictionary<string, string> { { "Store", "GooglePlay" }, { "TransactionID", product.transactionID }, { "Payload", "" } });
                 if (product.definition.type != ProductType.Consumable)
-                {
-                    List<string> owned = Owned();
-                    owned.Add(product.definition.storeSpecificId);
-                    File.WriteAllText(OwnedFile, JsonSerializer.Serialize(owned));
-                }
+                    Owned().Add(product.definition.storeSpecificId);
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
             }
 

@@ -62,9 +62,8 @@ namespace Game.Tests
             Assert.Contains("title (540, 960) \"Login Error\"", Play.Run("show"));
             Play.Run("press MenuGILibrary.MessageBox.SelectButton 0", "press PFLoginPanel.ForgotPassword");
             Assert.Contains("loginView", Play.Run("show"));
-            Assert.Null(Player.Profile);
-            Play.Run("back");
-            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
+            Play.Run("type PFLoginPanel.password secret1", "press PFLoginPanel.Login");
+            Assert.Equal("PlayFabService", Player.Profile.ServiceName);
         }
 
         [Fact]
@@ -98,8 +97,11 @@ namespace Game.Tests
         {
             Play.BootToMain();
             Assert.Contains("loginText (540, 960) \"" + I2.Loc.ScriptLocalization.Log_in + "\"", Play.Run("show"));
+            Assert.Contains("title (540, 960) \"EXIT GAME\"", Play.Run("back", "show"));
+            Assert.Contains("WordMainDialog(Clone)", Play.Run("press MenuGILibrary.MessageBox.SelectButton 3", "show"));
             Assert.Contains("PFLoginPanel(Clone)", Play.Run("press WordMainDialog.Login", "show"));
             Assert.Contains("WordMainDialog(Clone)", Play.Run("back", "wait 0.1", "show"));
+            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
             Play.Run("press WordMainDialog.PlayGame", "wait 0.5");
             Assert.DoesNotContain("WordMainDialog(Clone)", Play.Run("show"));
             Assert.True(Object.FindObjectOfType<WordPiratesGame.WordWheel>().Count > 0);

@@ -23,7 +23,7 @@ namespace Game.Tests
             Assert.True(Shown("AdMob banner"));
             Play.Run("wait 2");
             Assert.False(Shown("AdMediatorBannerAd"));
-            Play.Run("press GameSettings.ShowBanner", "press GameSettings.HideBanner");
+            Play.Run("press GameSettings.HideBanner");
             Assert.False(Shown("AdMob banner"));
             Play.Run("press GameSettings.ShowBanner");
             Assert.True(Shown("AdMob banner"));
@@ -55,7 +55,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FreeCoinsButtonIsHiddenWhenNoRewardedAdLoads()
+        public void FreeCoinsButtonIsHiddenAndTheHouseBannerShowsWhenAdMobLoadsNothing()
         {
             Play.Boot();
             MobileAds.LoadFails = true;
@@ -64,6 +64,7 @@ namespace Game.Tests
                 Play.Run("wait 3.1", "wait 1.1", "press WordPurchaseDialog.Show", "wait 0.1");
                 Assert.False(Shown("freecoinsButton"));
                 Assert.False(Shown("AdMob banner"));
+                Assert.True(Shown("AdMediatorBannerAd"));
             }
             finally { MobileAds.LoadFails = false; }
         }

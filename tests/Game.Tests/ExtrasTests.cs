@@ -15,9 +15,13 @@ namespace Game.Tests
         {
             string data = Play.BootToMain(fortune: true);
             Assert.Contains("WheelDialog(Clone)", Play.Run("wait 1.1", "show"));
-            Play.Run("press Wheel.PlayButton", "wait 10", "press Wheel.PlayButton", "wait 2.1");
+            UnityEngine.Random.InitState(1);
+            Play.Run("press Wheel.PlayButton", "wait 10");
+            Wheel wheel = UnityEngine.Object.FindObjectOfType<Wheel>();
+            Assert.Equal(wheel.prizePoints[wheel.coinsIndex].position, wheel.arrowTransform.position);
+            Play.Run("press Wheel.PlayButton", "wait 2.1");
             Assert.DoesNotContain("WheelDialog(Clone)", Play.Run("show"));
-            Assert.True(PlayerManager.Instance.Coins > 0);
+            Assert.Equal(50, PlayerManager.Instance.Coins);
             Play.BootToMain(data, fortune: true);
             Assert.DoesNotContain("WheelDialog(Clone)", Play.Run("show"));
         }
@@ -26,7 +30,7 @@ namespace Game.Tests
         public void SurveyOpensOverTheBannerPaysByPriceAndBackClosesIt()
         {
             Play.BootToMain();
-            Play.Run("wait 1.1", "press GameSettings.ShowBanner");
+            Play.Run("wait 1.1");
             Assert.True(PollfishManager.IsSurveyAvailable);
             Play.Run("press PollfishManager.Show");
             string shown = Play.Run("show");

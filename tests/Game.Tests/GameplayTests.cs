@@ -17,14 +17,15 @@ namespace Game.Tests
             Assert.Equal(words.OrderByDescending(w => w.Length).First().Length, Play.Wheel.Count);
             Assert.DoesNotContain("letter (", Play.Run("show"));
             Assert.Contains($"letter (", Play.Trace(words[0]));
-            Assert.Contains("textInfo (540, 960) \"Already found\"", Play.Trace(words[0]));
+            Assert.Contains("textInfo (540, 960) \"Jo löydetty\"", Play.Trace(words[0]));
             foreach (string word in words.Skip(1)) Play.Trace(word);
             Play.Run("wait 2");
             Assert.Equal(1, PlayerManager.Instance.SolvedLevels);
             Assert.Equal(Play.Levels()[1].Max(w => w.Length), Play.Wheel.Count);
             Play.BootToMain(Play.LastData);
-            Play.Run("wait 1.1");
+            Play.Run("press WordMainDialog.PlayGame", "wait 1.1");
             Assert.Equal(1, PlayerManager.Instance.SolvedLevels);
+            Assert.Equal(Play.Levels()[1].OrderBy(w => w), Object.FindObjectsOfType<SnackWord>().Select(w => w.word).OrderBy(w => w));
         }
 
         [Fact]
@@ -42,6 +43,7 @@ namespace Game.Tests
         public void ShuffleReordersTheLettersWhenIdle()
         {
             Play.StartPlaying();
+            Random.InitState(1);
             string before = string.Join(",", Play.Wheel.GetComponentsInChildren<BigLetter>().Select(l => l.Character + l.transform.position));
             Play.Run("press WordWheel.Shuffle", "wait 1");
             string after = string.Join(",", Play.Wheel.GetComponentsInChildren<BigLetter>().Select(l => l.Character + l.transform.position));

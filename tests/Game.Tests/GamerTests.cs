@@ -69,18 +69,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PlayAndStopCountStartsDaysAndTimeAcrossRunsAndReportThem()
+        public void PlayedLevelsCountStartsDaysAndTimeAcrossRunsAndSolvedOnesReachTheLeaderboard()
         {
             string data = Play.BootToMain();
-            Play.Run("wait 1.1");
-            Gamer.PlayGame();
-            Play.Run("wait 30");
-            Gamer.StopGame();
+            Play.Run("press WordMainDialog.PlayGame", "wait 31", "pause");
             Assert.Equal(100 / 7f, (float)Platform.progress["CgkI_days"], 3);
-            BootLoggedIn(data);
-            Gamer.PlayGame();
-            Play.Run("wait 30");
-            Gamer.StopGame();
+            Play.BootToMain(data);
+            Play.Run("press WordMainDialog.PlayGame", "wait 31");
+            foreach (string word in Play.Levels()[0]) Play.Trace(word);
+            Assert.Equal(1, Platform.scores["CgkI_levels"]);
             Assert.Equal(2, Gamer.GameStarts);
             Assert.Equal(1, Gamer.DaysPlayed);
             Assert.InRange(Gamer.TimePlayed, 58, 62);

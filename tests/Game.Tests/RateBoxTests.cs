@@ -21,7 +21,7 @@ namespace Game.Tests
             PlayerPrefs.SetString("GameRateBoxDate", DaysFromNow(-10));
             Play.BootToMain(data);
             Assert.Contains("RATE NOW (540, 960) [button]", Play.Run("show"));
-            Play.Run("press GameRateBoxDialog.SendResponse 0");
+            Play.Run("press GameRateBoxDialog.buttons 0");
             Assert.Equal("market://details?id=com.wordgame.standin", Application.openedUrls.Last());
             Assert.Equal(DaysFromNow(365), PlayerPrefs.GetString("GameRateBoxDate"));
             Play.BootToMain(data);
@@ -42,7 +42,7 @@ namespace Game.Tests
             Assert.Equal(DaysFromNow(25), PlayerPrefs.GetString("GameRateBoxDate"));
             PlayerPrefs.SetString("GameRateBoxDate", DaysFromNow(-10));
             Play.BootToMain(data);
-            Play.Run("press WordMainDialog.PlayGame", "pause", "press GameRateBoxDialog.SendResponse 2");
+            Play.Run("press WordMainDialog.PlayGame", "pause", "press GameRateBoxDialog.buttons 2");
             Assert.Equal(DaysFromNow(365), PlayerPrefs.GetString("GameRateBoxDate"));
             Assert.Empty(Application.openedUrls);
         }

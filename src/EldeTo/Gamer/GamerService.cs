@@ -16,5 +16,23 @@ namespace EldeTo.Gamer
             if (Current != null)
                 Current.OpenAchievementUI();
         }
+
+        public static void ReportScore(string leaderboardId, double score)
+        {
+            if (Current != null)
+                Current.ReportScore(leaderboardId, score, null);
+        }
+
+        public static void PlayGame()
+        {
+            if (Current != null)
+                Current.PlayGame();
+        }
+
+        public static void StopGame()
+        {
+            if (Current != null)
+                Current.StopGame();
+        }
     }
 }

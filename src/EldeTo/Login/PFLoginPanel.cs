@@ -48,6 +48,7 @@ namespace EldeTo.Login
 
         public void ShowLoginPanel()
         {
+            busy = false;
             forgotView.SetActive(false);
             loginView.SetActive(true);
         }
@@ -70,7 +71,8 @@ namespace EldeTo.Login
         }
 
         /// <summary>
-        /// Hands the fields on; the panel takes no other request until the callback answers.
+        /// Hands the fields on; the panel takes no other request until the callback answers or
+        /// it is back on its login view.
         /// </summary>
         private void Send(UnityAction<UnityAction> request)
         {

@@ -9,5 +9,6 @@ namespace I2.Loc
 		public static string Log_in { get { return LocalizationManager.GetTranslation( "Log in" ); } }
 		public static string spin { get { return LocalizationManager.GetTranslation( "spin" ); } }
 		public static string collect { get { return LocalizationManager.GetTranslation( "collect" ); } }
+		public static string Already_found { get { return LocalizationManager.GetTranslation( "Already found" ); } }
 	}
 }
