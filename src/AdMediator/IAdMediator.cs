@@ -5,7 +5,6 @@ namespace AdMediator
     /// </summary>
     public interface IAdMediator
     {
-        string Name { get; }
         int Priority { get; }
         bool IsSupportAdType(AdType type);
         void Init();
@@ -17,9 +16,7 @@ namespace AdMediator
         bool Show(string adId, string viewId);
         bool IsLoaded(string adId);
         void Destroy(string adId);
-        bool HasListener(IAdMediatorListener listener);
         void AddListener(IAdMediatorListener listener);
-        void DelListener(IAdMediatorListener listener);
     }
 
     /// <summary>

@@ -9,8 +9,6 @@ namespace EldeTo
     public interface IBaseService
     {
         string ServiceName { get; }
-        bool IsReady { get; }
-        bool IsInitialized { get; }
         void Initialize(Type type, Dictionary<string, string> setup = null);
     }
 
@@ -22,7 +20,6 @@ namespace EldeTo
         bool IsLoggedIn { get; }
         bool Authenticating { get; }
         IUserProfile Profile { get; }
-        bool IsUserLoggedIn(IUserProfile profile);
         void Login(Action<LoginResult> resultCallback, Action<ServiceError> errorCallback);
         void Logout();
     }

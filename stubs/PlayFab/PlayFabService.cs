@@ -38,8 +38,6 @@ namespace EldeTo.Services
         private Account account;
 
         public string ServiceName { get { return "PlayFabService"; } }
-        public bool IsReady { get { return true; } }
-        public bool IsInitialized { get; private set; }
         public IUserProfile Profile { get { return profile; } }
         public bool IsLoggedIn { get { return account != null; } }
 
@@ -50,7 +48,6 @@ namespace EldeTo.Services
 
         public void Initialize(Type type, Dictionary<string, string> setup = null)
         {
-            IsInitialized = true;
         }
 
         private string ServerFile

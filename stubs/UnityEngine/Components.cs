@@ -22,17 +22,15 @@ namespace UnityEngine
         public System.Action<Transform, float> sample;
     }
 
-    /// <summary>Keeps the parameters and the state played. While enabled, each frame advances the
+    /// <summary>Keeps the state played. While enabled, each frame advances the
     /// playing state by speed × frame time and poses the object through the scene's clip of that name.</summary>
     public sealed class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
         public float speed = 1;
         public string state;
         public List<AnimationClip> clips = new List<AnimationClip>();
         float time;
-        public void SetBool(string name, bool value) { bools[name] = value; }
-        public bool GetBool(string name) { return bools.TryGetValue(name, out bool v) && v; }
+        public void SetBool(string name, bool value) { }
         public void Play(string stateName) { if (state != stateName) time = 0; state = stateName; }
 
         internal void Advance()
@@ -82,7 +80,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Records whether it plays; no particles.</summary>
+    /// <summary>No particles.</summary>
     public sealed class ParticleSystem : Component
     {
         public struct ShapeModule
@@ -92,9 +90,8 @@ namespace UnityEngine
         }
 
         public ShapeModule shape;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
+        public void Stop() { }
         public void Clear() { }
     }
 

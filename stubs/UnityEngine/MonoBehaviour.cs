@@ -31,15 +31,11 @@ namespace UnityEngine
             return null;
         }
 
-        public void StopCoroutine(Coroutine c) { if (c != null) c.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.Runs(routine)).ToList()) c.Stop(); }
         public void StopAllCoroutines() { foreach (var c in coroutines.ToList()) c.Stop(); }
 
         public void Invoke(string method, float time) { invocations.Add(new Invocation(method, Time.time + time, -1)); }
         public void InvokeRepeating(string method, float time, float repeatRate) { invocations.Add(new Invocation(method, Time.time + time, repeatRate)); }
-        public void CancelInvoke() { invocations.Clear(); }
         public void CancelInvoke(string method) { invocations.RemoveAll(i => i.method == method); }
-        public bool IsInvoking() { return invocations.Count > 0; }
         public bool IsInvoking(string method) { return invocations.Any(i => i.method == method); }
 
         public static void print(object message) { Debug.Log(message); }
@@ -64,8 +60,6 @@ namespace UnityEngine
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
-
-        internal bool Runs(IEnumerator routine) { return stack.Contains(routine); }
 
         internal void Stop() { done = true; owner.coroutines.Remove(this); }
 

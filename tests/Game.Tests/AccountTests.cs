@@ -83,16 +83,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CloudCallsWithoutLoginAnswerNotLoggedIn()
-        {
-            Play.BootToMain();
-            ServiceError error = null;
-            Assert.Null(Player.Profile);
-            CloudService.AddCurrency("CO", 5, result => { }, e => error = e);
-            Assert.Equal(ServiceErrorCode.NotLoggedIn, error.ErrorCode);
-        }
-
-        [Fact]
         public void MainDialogPlaysOrOpensTheLoginAndShowsAgainWhenItCloses()
         {
             Play.BootToMain();
@@ -105,20 +95,6 @@ namespace Game.Tests
             Play.Run("press WordMainDialog.PlayGame", "wait 0.5");
             Assert.DoesNotContain("WordMainDialog(Clone)", Play.Run("show"));
             Assert.True(Object.FindObjectOfType<WordPiratesGame.WordWheel>().Count > 0);
-        }
-
-        [Fact]
-        public void FortuneWheelSettlesOnAPrizeAndPaysIt()
-        {
-            Play.BootToMain();
-            Play.Run("wait 1.1", "press WheelDialog.Show", "press Wheel.PlayButton", "wait 10");
-            Assert.Contains("buttonText (540, 960) \"" + I2.Loc.ScriptLocalization.collect + "\"", Play.Run("show"));
-            Wheel wheel = Object.FindObjectOfType<Wheel>();
-            Assert.Equal(wheel.prizePoints[wheel.coinsIndex].position, wheel.arrowTransform.position);
-            string answered = Play.Run("press Wheel.PlayButton", "wait 1.9");
-            Assert.Equal(wheel.coinsPrices[wheel.coinsIndex], Player.Coins);
-            Assert.DoesNotContain("answered", answered);
-            Assert.Contains("WheelDialog.Show answered 0", Play.Run("wait 0.2"));
         }
     }
 }

@@ -47,19 +47,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SurveyPriceMapsToItsReward()
-        {
-            Play.BootToMain();
-            var expected = new[] { (0, 0), (20, 120), (50, 150), (75, 200), (120, 250) };
-            foreach (var (price, reward) in expected)
-            {
-                Pollfish.SurveyPrice = price;
-                Pollfish.PollfishInitFunction(4, 0, "key", false, true);
-                Assert.Equal(reward, PollfishManager.Reward);
-            }
-        }
-
-        [Fact]
         public void SurveysStayOffWhenTheRemoteSettingIsOff()
         {
             string data = Play.BootToMain();

@@ -48,8 +48,11 @@ namespace Game.Tests
                 Assert.Equal(2, new JSON(File.ReadAllText("Word_Levels_f_English.json")).ToArray<JSON>("levels").Length);
                 Editor.Run("RemoveDuplicateLevels", "levels.txt", "English", "data");
                 Assert.Equal(2, new JSON(File.ReadAllText("Word_Levels_f_English.json")).ToArray<JSON>("levels").Length);
-                Editor.Run("RemoveRepetativeLevels", "levels.txt", "English", "data");
-                Assert.Contains("Level", File.ReadAllText(Path.Combine("data", "Player.log")));
+                File.WriteAllText("repeated.txt", "{ \"levels\" : [" + string.Join(",", Enumerable.Repeat("{ \"words\" : [ \"mote\", \"met\" ] }", 16)) + ", { \"words\" : [ \"ride\", \"die\" ] }] }");
+                Editor.Run("RemoveRepetativeLevels", "repeated.txt", "English", "data");
+                string log = File.ReadAllText(Path.Combine("data", "Player.log"));
+                Assert.Contains("Level: 15 word: mote", log);
+                Assert.DoesNotContain("word: ride", log);
             });
         }
 

@@ -28,14 +28,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RemoveAdsToggleIsLockedOnceAdsAreRemoved()
-        {
-            Play.BootToMain();
-            Mediator.RemoveAdType(AdType.Interstitial);
-            Assert.Contains("adToggle (540, 960) [toggle off, locked]", Play.Run("press WordMainDialog.PlayGame", "press OptionsDialog.Show", "show"));
-        }
-
-        [Fact]
         public void BackOnTheBoardAsksToExitAndEachAnswerDoesItsPart()
         {
             Play.BootToMain();

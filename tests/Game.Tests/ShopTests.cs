@@ -44,7 +44,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void PaidCoinsAndAdRemoverGiveCoinsAndRemoveAdsAcrossRestarts()
+        public void PaidCoinsGiveCoinsAndTheUpgradeBagRemovesAdsAcrossRestarts()
         {
             OpenShop();
             UnityPurchasing.Answer = null;
