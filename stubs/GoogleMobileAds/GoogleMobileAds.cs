@@ -5,7 +5,6 @@
 // every load fail with "No fill". Compiled into the game, since the SDK's
 // AdFailedToLoadEventArgs is part of the game's sources.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -32,21 +31,16 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public List<string> TestDevices { get; private set; }
-
         public class Builder
         {
-            private readonly List<string> testDevices = new List<string>();
-
             public Builder AddTestDevice(string deviceId)
             {
-                testDevices.Add(deviceId);
                 return this;
             }
 
             public AdRequest Build()
             {
-                return new AdRequest { TestDevices = new List<string>(testDevices) };
+                return new AdRequest();
             }
         }
     }
@@ -69,23 +63,16 @@ namespace GoogleMobileAds.Api
         public static string RewardType { get; set; } = "coins";
         public static double RewardAmount { get; set; } = 1;
 
-        public static string ApplicationId { get; private set; }
-        public static float Volume { get; private set; } = 1;
-        public static bool Muted { get; private set; }
-
         public static void Initialize(string appId)
         {
-            ApplicationId = appId;
         }
 
         public static void SetApplicationVolume(float volume)
         {
-            Volume = volume;
         }
 
         public static void SetApplicationMuted(bool muted)
         {
-            Muted = muted;
         }
     }
 

@@ -7,13 +7,10 @@ namespace GooglePlayGames.BasicApi
 {
     public class PlayGamesClientConfiguration
     {
-        public bool SavedGames { get; private set; }
-
         public class Builder
         {
-            bool savedGames;
-            public Builder EnableSavedGames() { savedGames = true; return this; }
-            public PlayGamesClientConfiguration Build() { return new PlayGamesClientConfiguration { SavedGames = savedGames }; }
+            public Builder EnableSavedGames() { return this; }
+            public PlayGamesClientConfiguration Build() { return new PlayGamesClientConfiguration(); }
         }
     }
 }
@@ -24,11 +21,9 @@ namespace GooglePlayGames
     {
         public static bool DebugLogEnabled { get; set; }
         public static PlayGamesPlatform Instance { get; private set; }
-        public BasicApi.PlayGamesClientConfiguration Configuration { get; private set; }
-
         public static void InitializeInstance(BasicApi.PlayGamesClientConfiguration configuration)
         {
-            Instance = new PlayGamesPlatform { Configuration = configuration };
+            Instance = new PlayGamesPlatform();
         }
 
         public static PlayGamesPlatform Activate()
