@@ -33,7 +33,6 @@ namespace WordPiratesGame
         private readonly List<string> found = new List<string>();
         private readonly List<CoinReward> seaStars = new List<CoinReward>();
         private SnackWord lastFound;
-        private bool playing;
 
         private void Awake()
         {
@@ -99,7 +98,7 @@ namespace WordPiratesGame
         /// </summary>
         private void OnApplicationPause(bool pause)
         {
-            if (playing)
+            if (found.Count < words.Count)
             {
                 if (pause)
                     GamerService.StopGame();
@@ -145,7 +144,6 @@ namespace WordPiratesGame
             int longest = levelWords.Max(w => w.Length);
             wheel.Clear();
             wheel.Create(levelWords.First(w => w.Length == longest));
-            playing = true;
             GamerService.PlayGame();
         }
 
@@ -179,7 +177,6 @@ namespace WordPiratesGame
                 PlayerManager.Instance.SolvedLevels++;
                 EconomyService.Save();
                 GamerService.ReportScore("levels", PlayerManager.Instance.SolvedLevels);
-                playing = false;
                 GamerService.StopGame();
                 wheel.Hide();
                 StartCoroutine(EndLevel());

@@ -68,13 +68,14 @@ namespace StandIn
             Time.deltaTime = FrameTime;
             Time.time += FrameTime;
             Time.frameCount++;
-            List<MonoBehaviour> all = Behaviours().ToList();
+            List<Component> components = SceneObjects().SelectMany(g => g.components).ToList();
+            List<MonoBehaviour> all = components.OfType<MonoBehaviour>().ToList();
             foreach (MonoBehaviour b in all)
             {
                 if (b.isActiveAndEnabled && !b.started) { b.started = true; Message(b, "Start"); }
             }
             foreach (MonoBehaviour b in all) if (b.isActiveAndEnabled) Message(b, "Update");
-            foreach (Animator a in SceneObjects().SelectMany(g => g.components.OfType<Animator>()).ToList()) if (a.isActiveAndEnabled) a.Advance();
+            foreach (Animator a in components.OfType<Animator>()) if (a.isActiveAndEnabled) a.Advance();
             foreach (MonoBehaviour b in all)
             {
                 foreach (Invocation i in b.invocations.Where(i => i.due <= Time.time + 1e-4f).ToList())
@@ -126,11 +127,6 @@ namespace StandIn
                 yield return g;
                 foreach (Transform t in Enumerable.Reverse(g.transform.children.ToList())) stack.Push(t.gameObject);
             }
-        }
-
-        static IEnumerable<MonoBehaviour> Behaviours()
-        {
-            return SceneObjects().SelectMany(g => g.components.OfType<MonoBehaviour>());
         }
 
         /// <summary>Calls a method by name, private ones too, as Unity's messages and Invoke do.</summary>

@@ -133,15 +133,7 @@ namespace CyveTix.Game.Data
 				case long number: writer.WriteNumberValue( number ); break;
 				case float number: writer.WriteNumberValue( number ); break;
 				case double number: writer.WriteNumberValue( number ); break;
-				case JSON json:
-					writer.WriteStartObject();
-					foreach( KeyValuePair<string, object> field in json.fields )
-					{
-						writer.WritePropertyName( field.Key );
-						Write( writer, field.Value );
-					}
-					writer.WriteEndObject();
-					break;
+				case JSON json: Write( writer, json.fields ); break;
 				case IDictionary dictionary:
 					writer.WriteStartObject();
 					foreach( DictionaryEntry entry in dictionary )
