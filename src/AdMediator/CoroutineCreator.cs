@@ -47,11 +47,13 @@ namespace AdMediator
         /// </summary>
         public void Update()
         {
-            // Actions queued by an action in this loop run in the same frame. The queue is not
-            // locked, so enqueueing from another thread while this runs is not guarded.
+            // Actions queued by an action in this loop run in the same frame. The queue is locked
+            // while an action is taken, since ad callbacks may enqueue from another thread.
             while (ExecuteOnMainThread.Count > 0)
             {
-                ExecuteOnMainThread.Dequeue().Invoke();
+                Action action;
+                lock (ExecuteOnMainThread) action = ExecuteOnMainThread.Dequeue();
+                action.Invoke();
             }
 
         }
@@ -66,10 +68,13 @@ namespace AdMediator
             {
                 // The coroutine starts on the next Update, not now, adding at least a frame before
                 // its own wait begins.
-                ExecuteOnMainThread.Enqueue(() =>
+                lock (ExecuteOnMainThread)
                 {
-                    Instance.StartCoroutine(coroutine);
-                });
+                    ExecuteOnMainThread.Enqueue(() =>
+                    {
+                        Instance.StartCoroutine(coroutine);
+                    });
+                }
             }
         }
     }

@@ -953,12 +953,12 @@ namespace AdMediator
             if (content != null)
             {
                 content.State = State.Closed;
-                // Listeners are told before AdView is cleared, so during the callback the content
-                // still maps to the sender.
-                ListenerOnAdClosed(content.adId, content.viewId);
-
-                // reset adview
+                // An interstitial shows once: it is destroyed and AdView cleared before listeners
+                // are told, so a load they ask for creates a new one.
+                ((InterstitialAd)content.AdView).Destroy();
                 content.AdView = null;
+
+                ListenerOnAdClosed(content.adId, content.viewId);
             }
         }
 

@@ -200,6 +200,9 @@ namespace AdMediator
             Debug.Log("HouseAdMediator.Init()");
 
             Instance = this;
+            // The coroutine host is made here on the main thread, before an ad callback from
+            // another thread asks for it.
+            _ = CoroutineCreator.Instance;
             mediatorSettings = MediatorSelector.Selector.Settings;
             houseSettings = HouseAdSettings.Settings;
 

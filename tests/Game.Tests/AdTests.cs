@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Threading;
 using AdMediator;
 using GoogleMobileAds.Api;
 using UnityEngine;
@@ -40,6 +42,25 @@ namespace Game.Tests
             Assert.False(Shown("AdMob interstitial"));
             Assert.Equal(1, MusicManager.GetVolume());
             Assert.True(Mediator.IsLoaded("game_full"));
+            Play.Run("wait 1");
+            SolveLevel();
+            Assert.True(Shown("AdMob interstitial"));
+        }
+
+        [Fact]
+        public void CoroutinesAskedForByAdCallbacksOnOtherThreadsAllRun()
+        {
+            Play.BootToMain();
+            int ran = 0;
+            IEnumerator Count() { ran++; yield break; }
+            var threads = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+            {
+                for (int i = 0; i < 20000; i++) CoroutineCreator.MakeCoroutine(Count());
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Play.Run("wait 0.1");
+            Assert.Equal(160000, ran);
         }
 
         [Fact]
