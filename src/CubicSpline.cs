@@ -17,11 +17,11 @@ public static class CubicSpline
 	{
 		float uSqr = u * u;
 		float uCube = uSqr * u;
-		// The u-terms give v0 at u = 0 and v2 at u = 1 when c is v2 - v0.
+		// The curve runs from v1 at u = 0 to v2 at u = 1.
 		Vector2 a = (v3 - v2) - (v0 - v1);
 		Vector2 b = (v0 - v1) - a;
 		Vector2 c = v2 - v0;
-		Vector2 d = v0;
+		Vector2 d = v1;
 
 		return a * uCube + b * uSqr + c * u + d;
 	}
@@ -38,11 +38,11 @@ public static class CubicSpline
 	{
 		float uSqr = u * u;
 		float uCube = uSqr * u;
-		// Cubic Bezier-style weights, but with d = v1 the curve starts at v1 at u = 0, not at v0.
+		// Cubic Bezier weights: the curve runs from v0 at u = 0 to v3 at u = 1.
 		Vector2 a = v3 -3 * v2 + 3 * v1 - v0;
 		Vector2 b = 3 * v2 - 6 * v1 + 3 * v0;
 		Vector2 c = 3 * v1 - 3 * v0;
-		Vector2 d = v1;
+		Vector2 d = v0;
 
 		return a * uCube + b * uSqr + c * u + d;
 	}

@@ -173,12 +173,11 @@ public class GameSettings : MonoBehaviour
     {
         bool result = false;
 
-        // Only the day number within the year is compared, so the same calendar day in another
-        // year counts as already shown.
-        int dayOfYear = DateTime.Now.DayOfYear;
-        int lastDayOfYear = DailyFortune.DayOfYear;
+        // The calendar dates are compared, so only a fortune shown today counts as shown.
+        DateTime day = DateTime.Now.Date;
+        DateTime lastDay = DailyFortune.Date;
 
-        result = dayOfYear != lastDayOfYear;
+        result = day != lastDay;
 
         return result;
     }

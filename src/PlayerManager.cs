@@ -81,8 +81,9 @@ public class PlayerManager
 
 	public void Logout()
 	{
-		// Only the remembered user is cleared; Profile stays set, so IsLoggedIn remains true.
+		// The remembered user and the profile are cleared, so IsLoggedIn turns false.
 		EldeTo.UserProfile.LastUser = string.Empty;
+		Profile = null;
 	}
 
     public void LoginLocal()

@@ -75,14 +75,16 @@ public class ShareImage : MonoBehaviour
         Texture2D Tex2D = new Texture2D(2, 2, TextureFormat.RGB24, false);
 
         bool loaded = Tex2D.LoadImage(FileData);
-        // Retries until the bytes decode; a file that never decodes keeps this loop running
-        // without end.
-        while (!loaded)
+        // Reads the file once more if the bytes do not decode; a file that still does not decode
+        // is not shared.
+        if (!loaded)
         {
             print("image load failed");
             FileData = File.ReadAllBytes(imagePath);
             loaded = Tex2D.LoadImage(FileData);
         }
+        if (!loaded)
+            return;
 
         print("Image load success: " + loaded);
         // Pivot at the bottom-left corner, 100 pixels per unit.

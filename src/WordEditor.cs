@@ -155,8 +155,8 @@ public class WordEditor : MonoBehaviour
     }
 
     /// <summary>
-    /// Each step swaps position n with a random index in [0, Length-2], as Range(int,int) excludes
-    /// its upper bound; the last element never serves as the random partner.
+    /// Each step swaps position n with a random index in [0, n], as Range(int,int) excludes its
+    /// upper bound, so every order is equally likely.
     /// </summary>
     public void RandomWords(string[] words)
     {
@@ -164,7 +164,7 @@ public class WordEditor : MonoBehaviour
         while (n > 1)
         {
             n--;
-            int i = UnityEngine.Random.Range(0, words.Length - 1);
+            int i = UnityEngine.Random.Range(0, n + 1);
             var temp = words[n];
             words[n] = words[i];
             words[i] = temp;
@@ -180,7 +180,7 @@ public class WordEditor : MonoBehaviour
         while (n > 1)
         {
             n--;
-            int i = RandomValue(0, ints.Length - 1);
+            int i = RandomValue(0, n);
             var temp = ints[n];
             ints[n] = ints[i];
             ints[i] = temp;
@@ -422,14 +422,14 @@ public class WordEditor : MonoBehaviour
             // Clamp(7, 3, mainMax) is mainMax when it lies in 3 to 7, so no collected word is
             // longer than the longest possible main word.
             CollectAllWords(items, main, 3, Mathf.Clamp(7, 3, mainMax));
-            // Least-used words first so trimming keeps fresh words; the main word can be sorted
-            // out and lost if it has a higher usedCount.
-            items.Sort((WordItem a, WordItem b) =>
+            // Least-used words first so trimming keeps fresh words; the main word stays first, so
+            // it is never trimmed.
+            items.Sort(1, items.Count - 1, Comparer<WordItem>.Create((WordItem a, WordItem b) =>
             {
                 if (a.usedCount < b.usedCount) return -1;
                 else if (a.usedCount > b.usedCount) return 1;
                 return 0;
-            });
+            }));
 
             // Caps a level at 6 words.
             while (items.Count > 6)
@@ -812,6 +812,7 @@ public class WordEditor : MonoBehaviour
 
     public void RemoveRepetativeWords(List<JSONLevel> wList)
     {
+        wordCounts.Clear();
         for (int i = 0; i < wList.Count; i++)
         {
             string[] words = wList[i].Words();

@@ -166,8 +166,9 @@ namespace WordPiratesGame
 					}
 					break;
 
-                // Only the owning finger ending clears the line; other fingers lifting are
-                // ignored.
+                // Only the owning finger ending or cancelled clears the line; other fingers
+                // lifting are ignored.
+                case TouchPhase.Canceled:
                 case TouchPhase.Ended:
                     if (BigLetter.fingerId == touch.fingerId)
                     {

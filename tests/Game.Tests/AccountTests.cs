@@ -44,6 +44,9 @@ namespace Game.Tests
             Assert.Contains("loginText (540, 960) \"" + I2.Loc.ScriptLocalization.Logout + "\"", shown);
             Play.Run("press WordMainDialog.Login");
             Assert.False(UserProfile.HasLastUser);
+            Assert.False(Player.IsLoggedIn);
+            Play.Run("press PFLoginPanel.Close -1", "wait 0.1");
+            Assert.Equal("LocalUserService", Player.Profile.ServiceName);
             Play.BootToMain(data);
             Play.Run("wait 1.1");
             Assert.Equal("LocalUserService", Player.Profile.ServiceName);

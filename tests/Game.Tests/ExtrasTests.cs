@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using EldeTo;
 using UnityEngine;
 using UnityEngine.UI;
@@ -66,6 +67,10 @@ namespace Game.Tests
             Assert.Equal(Screen.width, ShareImage.Instance.Sprite.texture.width);
             Assert.Equal("Share: Word game | I am playing this word game, come and play too! | https://play.google.com/store/apps/details?id=com.wordgame.standin | "
                 + Path.Combine(data, "screenshotmygame.png") + " (image/png)", NativeShare.LastShared);
+            File.WriteAllBytes(Path.Combine(data, "screenshotmygame.png"), new byte[] { 137, 80, 78, 71 });
+            Sprite shared = ShareImage.Instance.Sprite;
+            Assert.True(Task.Run(() => Play.Run("press ShareImage.GetPhoto")).Wait(5000));
+            Assert.Same(shared, ShareImage.Instance.Sprite);
         }
 
         [Fact]

@@ -64,6 +64,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SplineCurvesRunBetweenTheirEndControlPoints()
+        {
+            Vector2 v0 = new Vector2(0, 0), v1 = new Vector2(1, 2), v2 = new Vector2(3, 1), v3 = new Vector2(4, 4);
+            Assert.Equal(v1, CubicSpline.Interpolate(v0, v1, v2, v3, 0));
+            Assert.Equal(v2, CubicSpline.Interpolate(v0, v1, v2, v3, 1));
+            Assert.Equal(v0, CubicSpline.Interpolate2(v0, v1, v2, v3, 0));
+            Assert.Equal(v3, CubicSpline.Interpolate2(v0, v1, v2, v3, 1));
+        }
+
+        [Fact]
         public void SeaStarGivesACoinAndUntakenOnesGoAtTheLevelEnd()
         {
             Play.StartPlaying();

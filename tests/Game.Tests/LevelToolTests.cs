@@ -57,6 +57,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachBuiltLevelKeepsTheMainWordItIsBuiltAround()
+        {
+            string list = Path.Combine(AppContext.BaseDirectory, "../../../../../levels/words_en.txt");
+            InFolder(folder =>
+            {
+                File.Copy(list, "words.txt");
+                Editor.Run("BuildLevels", "words.txt", "English", "data");
+                string[][] levels = new JSON(File.ReadAllText("Word_Levels_4_5_English.txt")).ToArray<JSON>("levels").Select(l => l.ToArray<string>("words")).ToArray();
+                Assert.All(levels, words => Assert.All(words, word => Assert.True(WordEditor.IsValidWord(word, words[0]))));
+                Assert.Equal(levels.Length, levels.Select(words => words[0]).Distinct().Count());
+            });
+        }
+
+        [Fact]
         public void RemoveDuplicatesKeepsOneCopyOfAWordSeenThreeTimes()
         {
             var words = new List<string> { "mote", "mote", "toe", "mote" };
