@@ -254,9 +254,9 @@ namespace EldeTo
                 {
                     using (var reader = new BinaryReader(stream))
                     {
-                        // Reads exactly HowManyYears*370 records. A file written with fewer years
-                        // ends early, and BinaryReader then throws EndOfStreamException.
-                        for ( var i = 0; i < (HowManyYears * 370) ; i++)
+                        // Reads up to HowManyYears*370 records. A file written with fewer years
+                        // ends early, and the later days stay empty.
+                        for ( var i = 0; i < (HowManyYears * 370) && stream.Position < stream.Length; i++)
                         {
                             dayData[i] = DayChallenge.Read(reader);
                         }

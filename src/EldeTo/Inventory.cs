@@ -371,6 +371,9 @@ namespace EldeTo
             {
                 string sourceFilename = FileName(sourceId);
                 string targetFilename = FileName(targetId);
+                // A cached inventory is saved first, so its file exists and holds its latest state.
+                if (inventories.ContainsKey(sourceId))
+                    inventories[sourceId]._SaveState();
                 File.Move(sourceFilename, targetFilename);
                 Inventory.Remove(sourceId);
             }
@@ -1524,7 +1527,7 @@ namespace EldeTo
                     if (string.IsNullOrEmpty(reward.Title))
                         reward.Title = "this application";
                     VirtualCurrency currency = EconomySettings.Settings.GetCurrency(reward.Currency);
-                    MessageDialog.Show(null, "Download Reward", "Thank you for downloading " + reward.Title + ", you have been rewarded with " + reward.Reward + " " + currency.Plural + ".", new string[] { "OK" });
+                    MessageDialog.Show(null, "Download Reward", "Thank you for downloading " + reward.Title + ", you have been rewarded with " + reward.Reward + " " + (currency != null ? currency.Plural : reward.Currency) + ".", new string[] { "OK" });
                 }
             }
         }
@@ -1553,17 +1556,17 @@ namespace EldeTo
                     {
                         case BundleItemType.Item:
                             {
-                                Inventory.Current.ModItem(item.ItemId, 1);
+                                this.ModItem(item.ItemId, 1);
                             }
                             break;
                         case BundleItemType.Currency:
                             {
-                                Inventory.Current.ModCurrency(item.ItemId, item.Quantity);
+                                this.ModCurrency(item.ItemId, item.Quantity);
                             }
                             break;
                         case BundleItemType.VirtualGood:
                             {
-                                Inventory.Current.ModCurrency(item.ItemId, item.Quantity);
+                                this.ModCurrency(item.ItemId, item.Quantity);
                             }
                             break;
                         case BundleItemType.Table:
@@ -1965,8 +1968,12 @@ namespace EldeTo
             CloudService.InitBits(key, bValue, new Action<UserDataResult>(result =>
             {
                 string value = result.Data[key];
-                this.UserData[key].CloudValue = value;
-                this.UserData[key].LocalValue = value;
+                // A key that the user data does not hold is only kept on the server.
+                if (this.UserData.ContainsKey(key))
+                {
+                    this.UserData[key].CloudValue = value;
+                    this.UserData[key].LocalValue = value;
+                }
                 if (callback != null)
                     callback(true);
                 this.DeckTask(true);

@@ -156,6 +156,7 @@ namespace EldeTo
         /// </summary>
         public void StartInventoryUpdate()
 		{
+            InventoryUpdateRunning = true;
             // Keeps repeated login successes from stacking schedules. With InventoryTimer 15,
             // updates run at 15 s, 30 s and so on; the value is read only here.
             if (!IsInvoking("UpdateInventory"))
@@ -170,6 +171,7 @@ namespace EldeTo
         /// </summary>
         public void StopInventoryUpdate()
 		{
+            InventoryUpdateRunning = false;
             if (IsInvoking("UpdateInventory"))
 			{
 				Debug.Log("ServiceManager.StopInventoryUpdate()");
@@ -179,7 +181,9 @@ namespace EldeTo
 
         private void UpdateInventory()
         {
-            Inventory.UpdateState();
+            // Skipped while InventoryPaused is set.
+            if (InventoryUpdateRunning)
+                Inventory.UpdateState();
         }
 
         void OnApplicationPause(bool pause)

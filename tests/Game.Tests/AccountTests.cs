@@ -75,7 +75,12 @@ namespace Game.Tests
             string server = Play.NewFolder();
             Play.BootToMain(null, server);
             Register("carol", "secret1");
+            Assert.False(EldeTo.ServiceManager.InventoryPaused);
+            EldeTo.ServiceManager.InventoryPaused = true;
             Player.Coins += 70;
+            Play.Run("wait 15.1", "wait 15.1");
+            Assert.DoesNotContain("\"CO\":70", File.ReadAllText(Path.Combine(server, "accounts.json")));
+            EldeTo.ServiceManager.InventoryPaused = false;
             Play.Run("wait 15.1");
             Play.Run("wait 15.1");
             Assert.Contains("\"CO\":70", File.ReadAllText(Path.Combine(server, "accounts.json")));
@@ -83,6 +88,18 @@ namespace Game.Tests
             Play.Run("press PlayerManager.LoginRemote", "type PFLoginPanel.username carol", "type PFLoginPanel.password secret1", "press PFLoginPanel.Login");
             Assert.Equal(70, Player.Coins);
             Assert.True(CloudService.IsLoggedIn);
+        }
+
+        [Fact]
+        public void AnInventoryNeverSavedIsRenamedAndAnUnlistedGoodIsUnbounded()
+        {
+            Play.BootToMain();
+            Inventory.Get("guest");
+            Inventory.Rename("guest", "guest2");
+            Assert.True(Inventory.HasInventory("guest2"));
+            Assert.False(Inventory.HasInventory("guest"));
+            Assert.Equal(int.MaxValue, EldeTo.Economy.EconomyService.MaxVirtualGood("unlisted"));
+            Assert.Equal(int.MinValue, EldeTo.Economy.EconomyService.MinVirtualGood("unlisted"));
         }
 
         [Fact]

@@ -120,6 +120,9 @@ namespace Game.Tests
             Assert.Equal(1, calendar.GetCompletedChallengesOnMonth(1, 2027));
             Assert.Equal(4, calendar.GetAttemptCount(new DateTime(2026, 12, 13)));
             Assert.Equal(1, calendar.GetFreeAttempts(new DateTime(2026, 12, 13)));
+            calendar.Setup(2026, 3);
+            Assert.Equal(4, calendar.GetAttemptCount(new DateTime(2026, 12, 13)));
+            Assert.True(calendar.HasCompleted(new DateTime(2027, 1, 5)));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using EldeTo.Cloud;
 using UnityEngine;
@@ -63,6 +65,39 @@ namespace Game.Tests
             Assert.Equal(1, CloudStore.GetInt("coins3"));
             Assert.True(GameSettings.IsAdsRemoved());
             Assert.DoesNotContain("AdMob banner", Play.Run("show"));
+        }
+
+        [Fact]
+        public void ASavedGameFromAnotherDeviceAddsItsPurchasesToTheCountsHere()
+        {
+            OpenShop();
+            UnityPurchasing.Answer = null;
+            Buy("Coins1");
+            Buy("Coins1");
+            Play.Run("pause", "resume");
+            string other = Play.LastData;
+            OpenShop();
+            UnityPurchasing.Answer = null;
+            Buy("Coins1");
+            Play.Run("pause", "resume");
+            File.Copy(Path.Combine(other, "GoogleCloudSnapshot.json"), Path.Combine(Play.LastData, "GoogleCloudSnapshot.json"), true);
+            Play.Run("pause", "resume");
+            Assert.Equal(2, CloudStore.GetInt("coins1"));
+        }
+
+        [Fact]
+        public void AFractionSavedUnderACommaLocaleReadsTheSameUnderAnother()
+        {
+            Play.BootToMain();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+                CloudStore.Set("ratio", 1.5f);
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Assert.Equal(1.5f, CloudStore.GetFloat("ratio"));
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         [Fact]

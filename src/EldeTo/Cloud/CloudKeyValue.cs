@@ -33,7 +33,8 @@ namespace EldeTo.Cloud
 
         public int GetInt()
         {
-            // Parse throws on malformed text; float and int parsing use the current culture.
+            // Parse throws on malformed text; int parsing uses the current culture, float parsing
+            // the invariant one that floats are stored in.
             return int.Parse(value);
         }
 
@@ -44,7 +45,7 @@ namespace EldeTo.Cloud
 
         public float GetFloat()
         {
-            return float.Parse(value);
+            return float.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         public string GetString()

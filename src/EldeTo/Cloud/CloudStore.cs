@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace EldeTo.Cloud
@@ -394,7 +395,7 @@ namespace EldeTo.Cloud
 			return null;
 		}
 
-		string MergeLocalValue(CloudKeyValue server, CloudKeyValue cloud)
+		string MergeLocalValue(CloudKeyValue server, CloudKeyValue cloud, CloudKeyValue local)
 		{
 			string value = string.Empty;
 
@@ -413,7 +414,7 @@ namespace EldeTo.Cloud
 						int serverValue = server.GetInt();
 						int cloudValue = cloud.GetInt();
 
-						value = (serverValue - cloudValue).ToString();
+						value = (local.GetInt() + serverValue - cloudValue).ToString();
 					}
 					break;
 
@@ -422,7 +423,7 @@ namespace EldeTo.Cloud
 						float serverValue = server.GetFloat();
 						float cloudValue = cloud.GetFloat();
 
-						value = (serverValue - cloudValue).ToString();
+						value = (local.GetFloat() + serverValue - cloudValue).ToString(CultureInfo.InvariantCulture);
 					}
 					break;
 
@@ -487,7 +488,7 @@ namespace EldeTo.Cloud
 								hasChanges = true;
 
 								// save merged value to local value
-								local.value = MergeLocalValue(server[i], cloud);
+								local.value = MergeLocalValue(server[i], cloud, local);
 
 								// save server value as cloud value
 								cloud.value = server[i].value;
@@ -658,15 +659,15 @@ namespace EldeTo.Cloud
 			CloudKeyValue keyValue = Find(key);
 			if (null == keyValue) 
 			{
-				keyValue = new CloudKeyValue { key = key, type = CloudKeyValue.ValueType.Float, value = value.ToString() };
+				keyValue = new CloudKeyValue { key = key, type = CloudKeyValue.ValueType.Float, value = value.ToString(CultureInfo.InvariantCulture) };
 				HasChanges = true;
 				localValues.Add (keyValue);
 			}
 			else if (CloudKeyValue.ValueType.Float == keyValue.type)
 			{
-				if (!string.Equals(keyValue.value, value.ToString()))
+				if (!string.Equals(keyValue.value, value.ToString(CultureInfo.InvariantCulture)))
 				{
-					keyValue.value = value.ToString(); 
+					keyValue.value = value.ToString(CultureInfo.InvariantCulture); 
 					HasChanges = true;
 				}
 			}
@@ -733,7 +734,7 @@ namespace EldeTo.Cloud
 			var keyValue = Find(key);
 			if (null != keyValue && CloudKeyValue.ValueType.Float == keyValue.type) 
 			{
-				return float.Parse(keyValue.value);
+				return float.Parse(keyValue.value, CultureInfo.InvariantCulture);
 			}
 
 			return 0;

@@ -26,8 +26,8 @@ namespace EldeTo.Cloud
 
         public void Set(string key, float value)
         {
-            // float.ToString() follows the current culture, so 1.5 may be stored as "1,5".
-            data.Add(new CloudKeyValue {key = key, type = CloudKeyValue.ValueType.Float, value = value.ToString()});
+            // Stored in the invariant culture, so 1.5 is "1.5" on every device.
+            data.Add(new CloudKeyValue {key = key, type = CloudKeyValue.ValueType.Float, value = value.ToString(System.Globalization.CultureInfo.InvariantCulture)});
         }
 
         public void Set(string key, string value)

@@ -120,14 +120,14 @@ namespace EldeTo.Economy
 		public static int MaxVirtualGood(string vgood)
 		{
 			VirtualGood virtualGood = EconomySettings.Settings.GetVirtualGood(vgood);
-			// An unclamped good reports the full int range as its limits, so callers can compare
-			// against it without a special case.
-			return (virtualGood.ClampValue) ? virtualGood.MaxValue : int.MaxValue;
+			// An unclamped or undefined good reports the full int range as its limits, so callers
+			// can compare against it without a special case.
+			return (virtualGood != null && virtualGood.ClampValue) ? virtualGood.MaxValue : int.MaxValue;
 		}
 		public static int MinVirtualGood(string vgood)
 		{
 			VirtualGood virtualGood = EconomySettings.Settings.GetVirtualGood(vgood);
-			return (virtualGood.ClampValue) ? virtualGood.MinValue : int.MinValue;
+			return (virtualGood != null && virtualGood.ClampValue) ? virtualGood.MinValue : int.MinValue;
 		}
 		/// <summary>
 		/// Virtual goods share the currency storage in the inventory, keyed by their id.
