@@ -94,6 +94,23 @@ namespace Game.Tests
             Assert.Equal("Player", UserProfile.Get("local-player").Name);
             SocialService.Logout();
             Assert.False(UnityEngine.Social.localUser.authenticated);
+            Assert.False(SocialService.IsLoggedIn);
+            bool? sent = null;
+            Gamer.ReportScore("levels", 12, ok => sent = ok);
+            Assert.False(sent);
+            sent = null;
+            Gamer.ReportProgress("game_starts", 10, ok => sent = ok);
+            Assert.False(sent);
+
+            var localGamer = UnityEngine.Object.FindObjectOfType<LocalGamerService>();
+            localGamer.LoginResponse = false;
+            ServiceError failed = null;
+            localGamer.Login(r => { }, e => failed = e);
+            Play.Run("wait 15.1");
+            Assert.Equal(ServiceErrorCode.ServiceNotReady, failed.ErrorCode);
+            localGamer.LoginResponse = true;
+            localGamer.Login(r => { }, e => failed = e);
+            Assert.True(localGamer.IsLoggedIn);
 
             UnityEngine.Object.FindObjectOfType<LocalAutoService>().Login(null, null);
             Assert.Contains("GSLoginPanel(Clone)", Play.Run("show"));
@@ -126,6 +143,9 @@ namespace Game.Tests
             finally { AndroidJavaObject.InstalledPackages.Clear(); }
             Assert.Equal(100, PlayerManager.Instance.Coins);
             Assert.Contains("title (540, 960) \"Download Reward\"", Play.Run("show"));
+            PromotionService.LoadPromotions(SoftwareStore.AppleStore, r => loaded = r, e => Assert.Fail(e.ErrorMessage));
+            Play.Run("wait 0.1");
+            Assert.Equal("wordsearch://", loaded.promos.Single().InstallId);
         }
     }
 }

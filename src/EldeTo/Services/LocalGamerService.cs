@@ -113,9 +113,10 @@ namespace EldeTo.Services
             {
                 // The callbacks are kept for Update. With LoginResponse false nothing answers now;
                 // Update falls back to the last user after AuthenticationTimedOut, e.g. on the
-                // first frame past 15 s. The timeout counts only while both callbacks are
-                // non-null.
+                // first frame past 15 s. The timeout counts only while a result callback is
+                // given.
                 mAuthenticating = true;
+                mLoginTime = 0;
                 mResultCallback = resultCallback;
                 mErrorCallback = errorCallback;
                 // To test that login not response
@@ -189,12 +190,13 @@ namespace EldeTo.Services
         }
         private void Update()
         {
-            if (mAuthenticating && mResultCallback != null && mErrorCallback != null)
+            if (mAuthenticating && mResultCallback != null)
             {
                 mLoginTime += Time.deltaTime;
                 // To test that login not response
                 if (mLoginTime > AuthenticationTimedOut)
                 {
+                    mAuthenticating = false;
                     // Login last user
                     LoginLastUser(mResultCallback, mErrorCallback);
                     // Clearing the callbacks stops the timeout counting.

@@ -281,10 +281,9 @@ namespace EldeTo.Services
 		/// </summary>
 		void Promotion.IPromotionService.LoadPromotions(SoftwareStore store, Action<Promotion.PromotionResult> resultCallback, Action<ServiceError> errorCallback)
 		{
-			// Refetches when the cache is under 60 seconds old or empty, and serves the cached
-			// list only once it is older than that. An empty download therefore refetches on every
-			// call.
-			if((DateTime.Now - promotionUpdated).TotalSeconds < 60 || promotionItems.Count == 0)
+			// Refetches when the cache is 60 seconds old, empty or for another store, and serves the
+			// cached list otherwise. An empty download therefore refetches on every call.
+			if((DateTime.Now - promotionUpdated).TotalSeconds >= 60 || promotionItems.Count == 0 || promotionItems[0].Store != store)
 			{
 				GetPromotionData(store, resultCallback, errorCallback);
 			}
@@ -361,9 +360,9 @@ namespace EldeTo.Services
 						var data = JsonUtility.FromJson<Promotion.PromotionData>(jsonString);
 
 						// The old list is cleared only after parsing succeeds, so bad JSON leaves
-						// the previous promotions intact. promotionUpdated is never set here, so
-						// it stays at MinValue.
+						// the previous promotions intact.
 						promotionItems.Clear();
+						promotionUpdated = DateTime.Now;
 
 						foreach(var item in data.promos)
 						{

@@ -49,9 +49,8 @@ namespace EldeTo.Services {
         UserProfile currentProfile = null;
 
         public string ConvertToUserId(string userId) {
-            // Replace removes every occurrence of Key, not just a leading one. With Key "ab" and
-            // id "ab12ab", the result is "12".
-            return string.IsNullOrEmpty (Key) ? userId : userId.Replace (Key, string.Empty);
+            // Only a leading Key is removed: with Key "ab" and id "ab12ab", the result is "12ab".
+            return string.IsNullOrEmpty (Key) || !userId.StartsWith (Key) ? userId : userId.Substring (Key.Length);
         }
 
         public string ConvertToSecuId(string userId) {
@@ -211,8 +210,8 @@ namespace EldeTo.Services {
             if (profile != null && UseOfflineUserLogin) {                
                 currentProfile = UserProfile.Get (profile.UserId);
                 LoadProfileImage (currentProfile);
-                // resultCallback is called without a null check, unlike errorCallback.
-                resultCallback (new LoginResult () { Profile = currentProfile });
+                if (resultCallback != null)
+                    resultCallback (new LoginResult () { Profile = currentProfile });
             } else {
                 if (errorCallback != null)
                     errorCallback (new ServiceError () {
@@ -282,8 +281,11 @@ namespace EldeTo.Services {
         }
 
         public void Logout() {
-            var platform = (PlayGamesPlatform)Social.Active;
-            platform.SignOut ();
+            // Social.Active is the Play Games platform only once Login has activated it.
+            var platform = Social.Active as PlayGamesPlatform;
+            if (platform != null)
+                platform.SignOut ();
+            currentProfile = null;
         }
 
         public void Invite(Dictionary<string, string> data, Action resultCallback, Action<ServiceError> errorCallback) {
@@ -359,8 +361,8 @@ namespace EldeTo.Services {
                         Debug.Log ("SocialGameService.ReportScore(" + id + "|" + data.Id + ") [" + value + "]");
                         
                         // Once a send was attempted, return skips the callback(false) below; the
-                        // callback then fires only from the platform response. If not logged in,
-                        // no callback fires at all.
+                        // callback then fires from the platform response, or with false if not
+                        // logged in.
                         if (sendScore) {
                             if (HasLocalUser && IsLoggedIn) {
                                 Social.ReportScore (value, data.Id, (bool success) => {
@@ -377,6 +379,8 @@ namespace EldeTo.Services {
                                 });
                             } else {
                                 Debug.Log ("SocialGameService.ReportScore() - failed HasLocalUser: " + HasLocalUser + " IsLoggedIn: " + IsLoggedIn);
+                                if (callback != null)
+                                    callback (false);
                             }
                             return;
                         }
@@ -437,8 +441,10 @@ namespace EldeTo.Services {
                                                 callback (success);
                                         }
                                     );                                    
+                                } else if (callback != null) {
+                                    // Not logged in: the report fails.
+                                    callback (false);
                                 }
-                                // Returns without a callback when the user is not logged in.
                                 return;
                             }
                         } 
@@ -543,6 +549,8 @@ namespace EldeTo.Services {
         public void StopGame() {
             // Without an earlier PlayGame, playTime is 0, so the whole app uptime is added.
             TimePlayed += (int)(Time.realtimeSinceStartup - playTime);
+            // A second StopGame counts from here, not again from the same PlayGame.
+            playTime = Time.realtimeSinceStartup;
             // Each achievement tied to a counter receives the new total on every stop;
             // ReportProgress decides whether to send.
             foreach (var achievement in GamerSettings.Settings.Achievements) {
@@ -564,20 +572,21 @@ namespace EldeTo.Services {
 
         void Update() {
             // The timeout clock runs only while unpaused and only when both callbacks were given.
-            // On timeout the callbacks are dropped, but mAuthenticating stays true.
+            // On timeout the login ends as a failed one: the last user, or an error.
             if (mAuthenticating && !mPaused && mResultCallback != null && mErrorCallback != null) {
                 // increment login time
                 mLoginTime += Time.deltaTime;
                 if (mLoginTime > AuthenticationTimedOut) { // login timeout
+                    mAuthenticating = false;
+                    LoginLastUser (mResultCallback, mErrorCallback);
                     mResultCallback = null;
                     mErrorCallback = null;
                 }
             }
             if (!mAchievementLoaded && IsLoggedIn) {
                 mAchievementLoaded = true;
-                // Starts by method name with a 4 second argument. LoadAchievements takes no
-                // parameters and is not an IEnumerator.
-                StartCoroutine ("LoadAchievements", 4f);
+                // Runs LoadAchievements by name after 4 seconds.
+                Invoke ("LoadAchievements", 4f);
             }
         }
 
