@@ -8,20 +8,20 @@ public class BirdSounds : MonoBehaviour
     public AudioClip[] sounds;
     private float timer;
     private AudioSource audioS;
-    public static int isSoundOn;
+    public static int isSoundOff;
 
     void Awake()
     {
         this.audioS = GetComponent<AudioSource>();
         this.timer = Random.Range(4f, 6f);
-        isSoundOn = PlayerPrefs.GetInt("NatureSound");
+        isSoundOff = PlayerPrefs.GetInt("NatureSound");
     }
 
     void Update()
     {
         // A stored value of 1 mutes the sounds; any other value, including an unset key which
         // reads as 0, lets them play.
-        if(isSoundOn == 1)
+        if(isSoundOff == 1)
         {
             return;
         }

@@ -29,10 +29,10 @@ public class CoinReward : MonoBehaviour
         this.image = GetComponent<UnityEngine.UI.Image>();
         PlayerManager.Instance.Coins++;
         // The fade effect is placed at the parent's origin, not at this coin's position.
-        this.ps = Instantiate(this.fadeout, Vector3.zero, Quaternion.identity, transform.parent) as UnityEngine.UI.Extensions.UIParticleSystem;
-        UnityEngine.RectTransform ps = this.ps.GetComponent<UnityEngine.RectTransform>();
-        ps.localPosition = Vector2.zero;
-        ps.anchoredPosition = Vector2.zero;
+        this.ps = Instantiate(this.fadeout, Vector3.zero, Quaternion.identity, transform.parent);
+        UnityEngine.RectTransform psTransform = this.ps.GetComponent<UnityEngine.RectTransform>();
+        psTransform.localPosition = Vector2.zero;
+        psTransform.anchoredPosition = Vector2.zero;
         this.fade = true;
         this.time = 3.0f;
     }
@@ -43,10 +43,10 @@ public class CoinReward : MonoBehaviour
     public void Hide()
     {
         this.image = GetComponent<UnityEngine.UI.Image>();
-        this.ps = Instantiate(this.fadeout, Vector3.zero, Quaternion.identity, transform.parent) as UnityEngine.UI.Extensions.UIParticleSystem;
-        UnityEngine.RectTransform ps = this.ps.GetComponent<UnityEngine.RectTransform>();
-        ps.localPosition = Vector2.zero;
-        ps.anchoredPosition = Vector2.zero;
+        this.ps = Instantiate(this.fadeout, Vector3.zero, Quaternion.identity, transform.parent);
+        UnityEngine.RectTransform psTransform = this.ps.GetComponent<UnityEngine.RectTransform>();
+        psTransform.localPosition = Vector2.zero;
+        psTransform.anchoredPosition = Vector2.zero;
         this.fade = true;
         this.time = 3.0f;
     }

@@ -91,16 +91,16 @@ public class OptionsDialog : UIModalDialog
 
 						SoundPlayer.PlaySound("accept");
 						// The stored value is inverted: an off toggle saves 1 and an on toggle
-						// saves 0, and BirdSounds.isSoundOn mirrors it.
+						// saves 0, and BirdSounds.isSoundOff mirrors it.
 						if (natureToggle.isOn == false) {
 								      Debug.Log("Sound is off!");
                   PlayerPrefs.SetInt("NatureSound", 1);
-                  BirdSounds.isSoundOn = 1;
+                  BirdSounds.isSoundOff = 1;
 								    }
 								    else {
 								      Debug.Log("Sound is on!");
                   PlayerPrefs.SetInt("NatureSound", 0);
-                  BirdSounds.isSoundOn = 0;
+                  BirdSounds.isSoundOff = 0;
 								    }
 				}
 			}

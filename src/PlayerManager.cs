@@ -109,7 +109,7 @@ public class PlayerManager
 
 	}
 
-    public bool LoggedWithRemoveService()
+    public bool LoggedWithRemoteService()
     {
         if (UserProfile.HasLastUser)
         {

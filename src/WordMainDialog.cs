@@ -42,7 +42,7 @@ public class WordMainDialog : UIModalDialog
         }            
 
         // Read once on open; the button label and Login's choice both rest on this value.
-        loggedInRemote = PlayerManager.Instance.LoggedWithRemoveService();
+        loggedInRemote = PlayerManager.Instance.LoggedWithRemoteService();
 
         loginText.text = loggedInRemote ? ScriptLocalization.Logout : ScriptLocalization.Log_in;
     }

@@ -16,7 +16,7 @@ namespace Game.Tests
             Assert.Contains("natureToggle (540, 960) [toggle on]", Play.Run("show"));
             Play.Run("type OptionsDialog.natureToggle off", "press OptionsDialog.NatureSounds");
             Assert.Equal(1, PlayerPrefs.GetInt("NatureSound"));
-            Assert.Equal(1, BirdSounds.isSoundOn);
+            Assert.Equal(1, BirdSounds.isSoundOff);
             string before = LocalizationManager.CurrentLanguageCode;
             Play.Run("press OptionsDialog.SelectLanguange");
             Assert.NotEqual(before, LocalizationManager.CurrentLanguageCode);
