@@ -21,7 +21,7 @@ public class CanvasChanger : MonoBehaviour
         // This is height over width, so a portrait 1080x2160 screen gives 2.0 and uses the second
         // resolution.
         float scale = ((float)Screen.height) / ((float)Screen.width);
-        Debug.Log("Scale " + ((float)scale).ToString());
+        Debug.Log("Scale " + scale.ToString());
 
         // The resolutions array must hold at least two entries, or this indexing throws.
         if (scale < 2) {
@@ -36,7 +36,7 @@ public class CanvasChanger : MonoBehaviour
     void SetMatch()
     {
         float scale = ((float)Screen.height) / ((float)Screen.width);
-		Debug.Log("Scale " + ((float)scale).ToString());
+		Debug.Log("Scale " + scale.ToString());
 		
         if (scale > 1.78f)
         {

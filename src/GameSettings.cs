@@ -171,15 +171,11 @@ public class GameSettings : MonoBehaviour
 
     public static bool HasDailyFortune()
     {
-        bool result = false;
-
         // The calendar dates are compared, so only a fortune shown today counts as shown.
         DateTime day = DateTime.Now.Date;
         DateTime lastDay = DailyFortune.Date;
 
-        result = day != lastDay;
-
-        return result;
+        return day != lastDay;
     }
 
     public static void ShowDailyFortune()

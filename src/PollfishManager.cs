@@ -56,8 +56,7 @@ public class PollfishManager : MonoBehaviour
         {
             Debug.Log("PollfishManager.Init()");
 
-            string key = string.Empty;
-            key = "YOUR_POLLFISH_API_KEY";
+            string key = "YOUR_POLLFISH_API_KEY";
 
             // Sets object name so Pollfish can notify when can send reward
             EnableEvents();

@@ -227,7 +227,7 @@ public class WordEditor : MonoBehaviour
 
         // Buckets are recreated on each call, so usedCount and mainCount restart at zero for every
         // build.
-        for(int i = 0; i < 10; i++)
+        for(int i = 0; i < wordOptions.Length; i++)
         {
             wordOptions[i] = new List<WordItem>();
         }
@@ -448,22 +448,19 @@ public class WordEditor : MonoBehaviour
     int levelCount = 0;
 
     /// <summary>
-    /// c adds the trailing comma that separates this level from the next in the JSON array. Words
+    /// addComma adds the trailing comma that separates this level from the next in the JSON array. Words
     /// are written unescaped.
     /// </summary>
-    public void SaveLevel(StreamWriter writer, List<WordItem> items, bool c)
+    public void SaveLevel(StreamWriter writer, List<WordItem> items, bool addComma)
     {
-        List<string> _written = new List<string>();
-
         string line = "{ \"words\" : [ ";
         for (int i = 0; i < items.Count; i++)
         {
             if (i > 0) line += ", ";
-            _written.Add(items[i].word);
             line += "\"" + items[i].word + "\"";
         }
 
-        line += " ] }" + (c?",":string.Empty);
+        line += " ] }" + (addComma?",":string.Empty);
         if (writer != null)
         {
             writer.WriteLine(line);
@@ -507,7 +504,6 @@ public class WordEditor : MonoBehaviour
             });
         }
 
-        List<WordItem> items = new List<WordItem>();
         // Same output file for all languages except by name, and it is overwritten on each run.
         string path = Path.Combine(UnityEngine.Application.dataPath, "Word_Levels_f_" + language.ToString() + ".txt");
         using (Stream stream = File.Open(path, FileMode.Create, FileAccess.ReadWrite))

@@ -40,10 +40,8 @@ public class WordPurchaseDialog : UIModalDialog
             EventSystem.current.pixelDragThreshold = 12;
         }
 
-        bool restore = false;
-        // The restore button shows only where the purchase service supports restoring; the local
-        // flag is always false.
-        restoreButton.SetActive(PurchaseService.RestoreSupported() || restore);
+        // The restore button shows only where the purchase service supports restoring.
+        restoreButton.SetActive(PurchaseService.RestoreSupported());
         freecoinsButton.SetActive(GameSettings.IsRewardsAvailable());
         if (purchaseAds != null)
             purchaseAds.SetActive(!GameSettings.IsAdsRemoved());

@@ -23,7 +23,6 @@ namespace WordPiratesGame
         public void CreateWord(string wrd)
         {
             this.word = wrd;
-            string s = this.word;
 
             for (int i = 0; i < this.word.Length; ++i)
             {
