@@ -159,7 +159,7 @@ namespace EldeTo
             int toBit = ToBit(dateTime);
 
             byte dayFlag = bytes[toIndex];
-            dayFlag |= (byte)(((byte)1) << toBit);
+            dayFlag |= (byte)(1 << toBit);
             bytes[toIndex] = dayFlag;
         }
 
@@ -171,7 +171,7 @@ namespace EldeTo
             int toBit = ToBit(dateTime);
 
             byte dayFlag = bytes[toIndex];
-            byte mask = (byte)(((byte)1) << toBit);
+            byte mask = (byte)(1 << toBit);
             mask = (byte)(255 ^ mask);
             dayFlag = (byte)(dayFlag & mask);
             bytes[toIndex] = dayFlag;
@@ -191,7 +191,7 @@ namespace EldeTo
                 int toBit = ToBit(dateTime);
 
                 byte dayFlag = (toIndex < bytes.Length ? bytes[toIndex] : (byte)0);
-                byte mask = (byte)(((byte)1) << toBit);
+                byte mask = (byte)(1 << toBit);
                 result = ((dayFlag & mask) == mask);
             }
 

@@ -288,7 +288,7 @@ namespace EldeTo
                 taskCount++;
             }
         }
-        private void DeckTask(bool hasChanges)
+        private void DecTask(bool hasChanges)
         {
             lock(taskLock)
             {
@@ -976,7 +976,7 @@ namespace EldeTo
             using (BinaryReader reader = new BinaryReader(stream))
             {
                 int itemCount = reader.ReadInt32();
-                for (int i1 = 0; i1 < itemCount; i1++)
+                for (int i = 0; i < itemCount; i++)
                 {
                     string key = reader.ReadString();
                     Inventory.ItemState state = Inventory.ItemState.Load(reader);
@@ -986,7 +986,7 @@ namespace EldeTo
                         this.Items.Add(key, state);
                 }
                 int currencyCount = reader.ReadInt32();
-                for (int i2 = 0; i2 < currencyCount; i2++)
+                for (int i = 0; i < currencyCount; i++)
                 {
                     string key = reader.ReadString();
                     int localValue = reader.ReadInt32();
@@ -1005,7 +1005,7 @@ namespace EldeTo
                     Debug.Log("Load(" + this.Id + ") [" + key + "] = (" + this.Currencies[key].LocalValue + "," + this.Currencies[key].CloudValue + ")");
                 }
                 int statCount = reader.ReadInt32();
-                for (int i3 = 0; i3 < statCount; i3++)
+                for (int i = 0; i < statCount; i++)
                 {
                     string key = reader.ReadString();
                     int localValue = reader.ReadInt32();
@@ -1024,7 +1024,7 @@ namespace EldeTo
                     Debug.Log("Load(" + this.Id + ") [" + key + "] = (" + this.Statistics[key].LocalValue + "," + this.Statistics[key].CloudValue + ")");
                 }
                 int userDataCount = reader.ReadInt32();
-                for (int i4 = 0; i4 < userDataCount; i4++)
+                for (int i = 0; i < userDataCount; i++)
                 {
                     string key = reader.ReadString();
                     string localValue = reader.ReadString();
@@ -1036,7 +1036,7 @@ namespace EldeTo
                     }
                 }
                 int gameDataCount = reader.ReadInt32();
-                for (int i5 = 0; i5 < gameDataCount; i5++)
+                for (int i = 0; i < gameDataCount; i++)
                 {
                     string key = reader.ReadString();
                     string value = reader.ReadString();
@@ -1048,7 +1048,7 @@ namespace EldeTo
                 // load rewards
                 int rewardCount = reader.ReadInt32();
                 this.RewardData.Clear();
-                for (int i5 = 0; i5 < rewardCount; i5++)
+                for (int i = 0; i < rewardCount; i++)
                 {
                     this.RewardData.Add(CashReward.Load(reader));
                 }
@@ -1787,20 +1787,20 @@ namespace EldeTo
         {
             Debug.Log("Inventory.CloudGetUserInventory() userId: " + this.Id);
             this.AddTask();
-            CloudService.GetUserInventory(new Action<CloudInventoryResult>(result =>
+            CloudService.GetUserInventory(result =>
             {
                 this.UpdateCurrencies(result.VirtualCurrencies);
                 this.UpdateItems(result.Items);
                 if (callback != null)
                     callback();
-                this.DeckTask(true);
-            }), new Action<ServiceError>(error =>
+                this.DecTask(true);
+            }, error =>
             {
                 if (callback != null)
                     callback();
-                this.DeckTask(false);
+                this.DecTask(false);
                 Debug.Log("Inventory.GetUserInventoryFromCloud() failed: " + error.ErrorMessage);
-            })
+            }
             );
         }
 
@@ -1899,16 +1899,16 @@ namespace EldeTo
             if (CloudService.Current != null)
             {
                 this.AddTask();
-                CloudService.Current.ConsumeItem(itemId, used, new Action<CloudConsumeResult>(result =>
+                CloudService.Current.ConsumeItem(itemId, used, result =>
                 {
                     this.Items[result.ItemId].LocalValue = result.RemainingUses;
                     this.Items[result.ItemId].CloudValue = result.RemainingUses;
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
+                    this.DecTask(false);
                     Debug.Log("Inventory.ConsumeItemToCloud(" + itemId + ") failed: " + error.ErrorMessage);
-                }));
+                });
             }
         }
 
@@ -1919,21 +1919,21 @@ namespace EldeTo
             {
                 int bitCount = this.UserData[key].LocalValue.Length * 4;
                 this.AddTask();
-                CloudService.AddBit(key, bitIndex, bitCount, new Action<UserDataResult>(result =>
+                CloudService.AddBit(key, bitIndex, bitCount, result =>
                 {
                     string value = result.Data[key];
                     this.UserData[key].CloudValue = value;
                     this.UserData[key].LocalValue = value;
                     if (callback != null)
                         callback(true);
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
                     if (callback != null)
                         callback(false);
-                    this.DeckTask(false);
+                    this.DecTask(false);
                     Debug.Log("Inventory.Cloud_AddBit(" + key + ") failed: " + error.ErrorMessage);
-                }));
+                });
             }
         }
 
@@ -1944,28 +1944,28 @@ namespace EldeTo
             {
                 int bitCount = this.UserData[key].LocalValue.Length * 4;
                 this.AddTask();
-                CloudService.DelBit(key, bitIndex, bitCount, new Action<UserDataResult>(result =>
+                CloudService.DelBit(key, bitIndex, bitCount, result =>
                 {
                     string value = result.Data[key];
                     this.UserData[key].CloudValue = value;
                     this.UserData[key].LocalValue = value;
                     if (callback != null)
                         callback(true);
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
                     if (callback != null)
                         callback(false);
-                    this.DeckTask(false);
+                    this.DecTask(false);
                     Debug.Log("Inventory.Cloud_DelBit(" + key + ") failed: " + error.ErrorMessage);
-                }));
+                });
             }
         }
         private void Cloud_InitBits(string key, string bValue, Action<bool> callback)
         {
             Debug.Log("Inventory.Cloud_InitBits() userId: " + this.Id);
             this.AddTask();
-            CloudService.InitBits(key, bValue, new Action<UserDataResult>(result =>
+            CloudService.InitBits(key, bValue, result =>
             {
                 string value = result.Data[key];
                 // A key that the user data does not hold is only kept on the server.
@@ -1976,13 +1976,13 @@ namespace EldeTo
                 }
                 if (callback != null)
                     callback(true);
-                this.DeckTask(true);
-            }), new Action<ServiceError>(error =>
+                this.DecTask(true);
+            }, error =>
             {
                 if (callback != null)
                     callback(false);
-                this.DeckTask(false);
-            }));
+                this.DecTask(false);
+            });
         }
 
 
@@ -1990,34 +1990,34 @@ namespace EldeTo
         {
             Debug.Log("Inventory.Cloud_AddCurrency() userId: " + this.Id);
             this.AddTask();
-            CloudService.AddCurrency(currency, amount, new Action<CloudUserCurrencyResult>(result =>
+            CloudService.AddCurrency(currency, amount, result =>
             {
                 int localDiff = (this.Currencies[currency].LocalValue - this.Currencies[currency].CloudValue) - result.BalanceChange;
                 this.Currencies[currency].LocalValue = result.Balance + localDiff;
                 this.Currencies[currency].CloudValue = result.Balance;
-                this.DeckTask(true);
-            }), new Action<ServiceError>(error =>
+                this.DecTask(true);
+            }, error =>
             {
-                this.DeckTask(false);
+                this.DecTask(false);
                 Debug.Log("Inventory.Cloud_AddCurrency(" + currency + ") failed: " + error.ErrorMessage);
-            }));
+            });
         }
         private void Cloud_SubCurrency(string currency, int amount)
         {
             Debug.Log("Inventory.Cloud_SubCurrency() userId: " + this.Id);
 
             this.AddTask();
-            CloudService.SubCurrency(currency, amount, new Action<CloudUserCurrencyResult>(result =>
+            CloudService.SubCurrency(currency, amount, result =>
             {
                 int localDiff = (this.Currencies[currency].LocalValue - this.Currencies[currency].CloudValue) - result.BalanceChange;
                 this.Currencies[currency].LocalValue = result.Balance + localDiff;
                 this.Currencies[currency].CloudValue = result.Balance;
-                this.DeckTask(true);
-            }), new Action<ServiceError>(error =>
+                this.DecTask(true);
+            }, error =>
             {
-                this.DeckTask(false);
+                this.DecTask(false);
                 Debug.Log("Inventory.Cloud_SubCurrency(" + currency + ") failed: " + error.ErrorMessage);
-            }));
+            });
         }
 
         private string[] UserDataStoredKeys(DataStored stored)
@@ -2062,7 +2062,7 @@ namespace EldeTo
             if (keys != null && keys.Length > 0)
             {
                 this.AddTask();
-                CloudService.GetGameData(new List<string>(keys), new Action<GameDataResult>(result =>
+                CloudService.GetGameData(new List<string>(keys), result =>
                 {
                     Debug.Log("Inventory.GetGameDataFromCloud() - success");
                     foreach (string key in result.GameData.Keys)
@@ -2072,12 +2072,12 @@ namespace EldeTo
                         else
                             this.GameData.Add(key, new GameDataValue() { Type = GameDataType.String, Value = result.GameData[key] });
                     }
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
+                    this.DecTask(false);
                     Debug.Log("Inventory.GetGameDataFromCloud() failed: " + error.ErrorMessage);
-                }));
+                });
             }
         }
 
@@ -2098,7 +2098,7 @@ namespace EldeTo
             if (userdata.Count > 0)
             {
                 this.AddTask();
-                CloudService.SetUserData(userdata, new Action<UserDataResult>(result =>
+                CloudService.SetUserData(userdata, result =>
                 {
                     foreach (string key in result.Data.Keys)
                     {
@@ -2108,11 +2108,11 @@ namespace EldeTo
                             this.UserData[key].CloudValue = result.Data[key];
                         }
                     }
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
-                }));
+                    this.DecTask(false);
+                });
             }
         }
         private void Cloud_UpdateUserData(IUserProfile profile)
@@ -2156,7 +2156,7 @@ namespace EldeTo
             if (keys != null && keys.Length > 0)
             {
                 this.AddTask();
-                CloudService.GetUserData(new List<string>(keys), new Action<UserDataResult>(result =>
+                CloudService.GetUserData(new List<string>(keys), result =>
                 {
                     if (result.Data != null)
                     {
@@ -2169,11 +2169,11 @@ namespace EldeTo
                             }
                         }
                     }
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
-                }));
+                    this.DecTask(false);
+                });
             }
         }
         private void Cloud_GetUserDataReadOnly()
@@ -2187,7 +2187,7 @@ namespace EldeTo
             if (keys != null && keys.Length > 0)
             {
                 this.AddTask();
-                CloudService.GetUserReadOnlyData(new List<string>(keys), new Action<UserDataResult>(result =>
+                CloudService.GetUserReadOnlyData(new List<string>(keys), result =>
                 {
                     if (result.Data != null)
                     {
@@ -2200,11 +2200,11 @@ namespace EldeTo
                             }
                         }
                     }
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
-                }));
+                    this.DecTask(false);
+                });
             }
         }
 
@@ -2225,7 +2225,7 @@ namespace EldeTo
             if (stats.Count > 0)
             {
                 this.AddTask();
-                CloudService.SetUserStatistics(stats, new Action<UserStatisticsResult>(result =>
+                CloudService.SetUserStatistics(stats, result =>
                 {
                     foreach (string key in result.UserStatistics.Keys)
                     {
@@ -2239,18 +2239,18 @@ namespace EldeTo
                             this.Statistics.Add(key, new GameStatisticsValue() { LocalValue = result.UserStatistics[key], CloudValue = result.UserStatistics[key], Stored = DataStored.Cloud });
                         }
                     }
-                    this.DeckTask(true);
-                }), new Action<ServiceError>(error =>
+                    this.DecTask(true);
+                }, error =>
                 {
-                    this.DeckTask(false);
-                }));
+                    this.DecTask(false);
+                });
             }
         }
         private void GetUserStatistics()
         {
             Debug.Log("Inventory.GetUserStatistics() userId: " + this.Id);
             this.AddTask();
-            CloudService.GetUserStatistics(new Action<UserStatisticsResult>(result =>
+            CloudService.GetUserStatistics(result =>
             {
                 foreach (string key in result.UserStatistics.Keys)
                 {
@@ -2264,11 +2264,11 @@ namespace EldeTo
                         this.Statistics.Add(key, new GameStatisticsValue() { LocalValue = result.UserStatistics[key], CloudValue = result.UserStatistics[key], Stored = DataStored.Cloud });
                     }
                 }
-                this.DeckTask(true);
-            }), new Action<ServiceError>(error =>
+                this.DecTask(true);
+            }, error =>
             {
-                this.DeckTask(false);
-            }));
+                this.DecTask(false);
+            });
         }
         #endregion
 

@@ -557,13 +557,13 @@ namespace EldeTo.Services {
                 switch (achievement.SubmissionType) 
                 {
                     case AchievementSubmissionType.DaysPlayed:
-                        ReportProgress (achievement.Id, (float)DaysPlayed);
+                        ReportProgress (achievement.Id, DaysPlayed);
                         break;
                     case AchievementSubmissionType.GameStarts:
-                        ReportProgress (achievement.Id, (float)GameStarts);
+                        ReportProgress (achievement.Id, GameStarts);
                         break;
                     case AchievementSubmissionType.TimePlayed:
-                        ReportProgress (achievement.Id, (float)TimePlayed);
+                        ReportProgress (achievement.Id, TimePlayed);
                         break;
                 }
             }
