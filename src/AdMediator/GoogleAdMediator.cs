@@ -53,8 +53,7 @@ namespace AdMediator
                         //-------------------------------------------
                         Debug.Log("GoogleAdMediator.LoadAd() - banner: " + UnitId);
 
-                        var bannerAd = ((BannerView)AdView);
-                        bannerAd.LoadAd(request);
+                        ((BannerView)AdView).LoadAd(request);
 
                         break;
 
@@ -517,7 +516,7 @@ namespace AdMediator
                             content.Visibility = true;
 
                             // show banner
-                            ((BannerView)content.AdView).Show();
+                            bannerAd.Show();
                         }
                         else
                         {

@@ -289,7 +289,7 @@ namespace AdMediator
                 // with a content, so the list is never empty.
                 int select = Random.Range(0, contents.Count);
                 var content = contents[select];
-                HouseAdData ret = new HouseAdData()
+                return new HouseAdData()
                 {
                     adId = adId,
                     Sprite = content.adSprite,
@@ -297,8 +297,6 @@ namespace AdMediator
                     RewardType = content.RewardType,
                     RewardAmount = content.RewardAmount
                 };
-
-                return ret;
             }
 
             return null;
@@ -490,7 +488,7 @@ namespace AdMediator
                                     // keep the previous viewId if the banner is shown before it
                                     // has loaded.
                                     content.viewId = viewId;
-                                    (content.AdView as AdMediatorBannerAd).Show();
+                                    ad.Show();
                                 }
                             }
                             else

@@ -97,16 +97,13 @@ namespace AdMediator
                             var adUnit = this.FindWithAdUnit(key);
                             if (adUnit != null)
                             {
-                                bool enabled = unit.HasField("enabled") ? unit.ToBoolean("enabled") : adUnit.Enabled;
-                                adUnit.Enabled = enabled;
+                                adUnit.Enabled = unit.HasField("enabled") ? unit.ToBoolean("enabled") : adUnit.Enabled;
 
                                 // The remote "id" field maps to AppId; "url" maps to AppUrl, which
                                 // ToJson never writes, so serialized output cannot round-trip it.
-                                string appId = unit.HasField("id") ? unit.ToString("id") : adUnit.AppId;
-                                adUnit.AppId = appId;
+                                adUnit.AppId = unit.HasField("id") ? unit.ToString("id") : adUnit.AppId;
 
-                                string appUrl = unit.HasField("url") ? unit.ToString("url") : adUnit.AppUrl;
-                                adUnit.AppUrl = appUrl;
+                                adUnit.AppUrl = unit.HasField("url") ? unit.ToString("url") : adUnit.AppUrl;
                             }
                         }
                     }
