@@ -43,7 +43,7 @@ namespace GameRateLibrary
 
 
             // Needs at least three buttons assigned, or indexing throws.
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < actions.Length; i++)
             {
                 Button b = buttons[i];
                 // Old listeners are removed so a reused dialog does not answer twice.
