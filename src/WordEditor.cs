@@ -448,8 +448,8 @@ public class WordEditor : MonoBehaviour
     int levelCount = 0;
 
     /// <summary>
-    /// addComma adds the trailing comma that separates this level from the next in the JSON array. Words
-    /// are written unescaped.
+    /// addComma adds the trailing comma that separates this level from the next in the JSON array.
+    /// Words are written unescaped.
     /// </summary>
     public void SaveLevel(StreamWriter writer, List<WordItem> items, bool addComma)
     {
